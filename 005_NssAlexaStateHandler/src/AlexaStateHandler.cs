@@ -1,0 +1,48 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Threading.Tasks;
+using Alexa.Extensions;
+
+namespace NssAlexaStateHandler
+{
+  [Export(typeof(IAlexaStateHandler))]
+  public class AlexaStateHandler : IAlexaStateHandler
+  {
+    private AlexaStateManager _stateManager;
+
+    public AlexaStateHandler()
+    {
+      // Channel setup runs on a pool thread so constructing the export never waits on the service.
+      Task.Run(() =>
+      {
+        _stateManager = new AlexaStateManager();
+      });
+    }
+
+    ~AlexaStateHandler()
+    {
+      try
+      {
+        _stateManager.CloseConnection();
+      }
+      catch
+      {
+      }
+    }
+
+    public async Task OnStateChangedAsync(AlexaState newState)
+    {
+      var logTask = Task.Run(() => _stateManager.SetAlexaState(newState));
+
+      // Send failures are swallowed; they never reach the host.
+      try
+      {
+        await logTask.ConfigureAwait(false);
+      }
+      catch
+      {
+        // do nothing
+      }
+    }
+  }
+}
