@@ -95,7 +95,7 @@ namespace NssAlexaStateHandler
 
     private void CreateChannel()
     {
-      _alexaStateBinding = new WSHttpBinding();
+      _alexaStateBinding = new WSHttpBinding(SecurityMode.None);
       _alexaStateEndpoint = new EndpointAddress(ALEXA_STATE_SERVICE_URI);
       _channelFactory = new ChannelFactory<IAlexaStateServiceContract>(_alexaStateBinding, _alexaStateEndpoint);
       _client = _channelFactory.CreateChannel();

@@ -7,7 +7,13 @@ namespace Infrastructure.Logging
         Information,
         Success,
         Error,
-        Exception
+        Exception,
+        ProcessEventInfo,
+        WcfConnectionError,
+        ErrorWmiCall,
+        WARNING_WMI_CALL_FAILED,
+        ErrorWcfOpeningSystemMonitorService,
+        UnexpectedError
     }
 
     public class NssServiceLogger

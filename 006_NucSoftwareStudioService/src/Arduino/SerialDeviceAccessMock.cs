@@ -27,7 +27,7 @@ namespace NucSoftwareStudioService.Arduino
         private readonly List<byte> _paletteStatus;
         private bool _isPattern8;
         private bool _isPattern9;
-        private BntStatus _buttonStatus = BntStatus.DEFAULT;
+        private BntStatus _buttonStatus = BntStatus.NotSetting;
 
         public SerialDeviceAccessMock()
         {
@@ -322,7 +322,7 @@ namespace NucSoftwareStudioService.Arduino
         /// </summary>
         public bool DisableAll()
         {
-            _buttonStatus = BntStatus.OFF;
+            _buttonStatus = BntStatus.Off;
             var status = new LedStatus();
             status.LedPatternList = _currentPatterns;
             status.ButtonStatus = _buttonStatus;
@@ -331,7 +331,7 @@ namespace NucSoftwareStudioService.Arduino
 
         public bool EnableAll()
         {
-            _buttonStatus = BntStatus.ON;
+            _buttonStatus = BntStatus.On;
             var status = new LedStatus();
             status.LedPatternList = _currentPatterns;
             status.ButtonStatus = _buttonStatus;

@@ -14,5 +14,8 @@ namespace NucSoftwareStudioService.Wcf
         /// </summary>
         [OperationContract]
         void SetAlexaState(AlexaState newState);
+
+        [OperationContract]
+        bool CheckConnectionHealth();
     }
 }

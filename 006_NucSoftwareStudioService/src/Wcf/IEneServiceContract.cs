@@ -27,10 +27,6 @@ namespace NucSoftwareStudioService.Wcf
         [OperationContract]
         bool CheckConnectionHealth();
 
-        /// <summary>
-        /// No method with this name appears in the shown EneService part, so it must come from
-        /// another part of the partial class.
-        /// </summary>
         [OperationContract]
         string GetControllerIdentifier();
 

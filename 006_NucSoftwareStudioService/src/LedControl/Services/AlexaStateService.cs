@@ -41,6 +41,11 @@ namespace NucSoftwareStudioService.LedControl.Services
             }
         }
 
+        public bool CheckConnectionHealth()
+        {
+            return true;
+        }
+
         public void EnableAlexa(bool Enable)
         {
             _settings.Enabled = Enable;

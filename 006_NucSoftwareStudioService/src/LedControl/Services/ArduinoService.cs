@@ -5,6 +5,8 @@ using SerialDeviceAccessLibrary;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using LedPattern = NucSoftwareStudioService.LedControl.Models.LedPattern;
+using LedStatus = NucSoftwareStudioService.LedControl.Models.LedStatus;
 
 namespace NucSoftwareStudioService.LedControl.Services
 {

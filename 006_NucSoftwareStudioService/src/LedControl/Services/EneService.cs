@@ -81,6 +81,19 @@ namespace NucSoftwareStudioService.LedControl.Services
             }
         }
 
+        public string GetControllerIdentifier()
+        {
+            if (!EneWrapper.Connected)
+            {
+                EneWrapper.Connect();
+            }
+            if (EneWrapper.Connected)
+            {
+                return SerialDeviceAccess.GetControllerIdentifier();
+            }
+            return string.Empty;
+        }
+
         public byte[] LedConnectionStatus()
         {
             return EneWrapper.LedConnectionStatus();
