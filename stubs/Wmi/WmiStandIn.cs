@@ -40,7 +40,7 @@ namespace System.Management
 
         internal static List<ManagementBaseObject> Instances(string className)
         {
-            JObject classes = (JObject)Load()["classes"];
+            JObject classes = (JObject)Load()["classes"] ?? new JObject();
             var found = classes.Properties().FirstOrDefault(p => string.Equals(p.Name, className, StringComparison.OrdinalIgnoreCase));
             var result = new List<ManagementBaseObject>();
             if (found == null)
