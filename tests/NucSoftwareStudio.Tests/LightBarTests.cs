@@ -1,5 +1,6 @@
 using System.IO;
 using Alexa.Extensions;
+using NssAlexaStateHandler;
 using HidDeviceAccessLibrary;
 using NucSoftwareStudioService.Wcf;
 using Xunit;
@@ -24,8 +25,7 @@ namespace NucSoftwareStudio.Tests
             _service.Restart();
             try
             {
-                new System.ServiceModel.ChannelFactory<IAlexaStateServiceContract>(new System.ServiceModel.WSHttpBinding(System.ServiceModel.SecurityMode.None),
-                    "http://localhost:43563/NssService/service/AlexaState").CreateChannel().SetAlexaState(AlexaState.SpeakingBegin);
+                new AlexaStateManager().SetAlexaState(AlexaState.SpeakingBegin);
                 Assert.EndsWith("00 08 02 06 05 50 00 02 00", File.ReadAllText(_service.HidJournal).Trim());
 
                 ServiceFixture.Client<IAlexaSettingsServiceContract>("http://localhost:43562/NssService/service/AlexaSettings").SetLightBarState(false);

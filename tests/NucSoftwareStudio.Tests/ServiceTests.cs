@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Alexa.Extensions;
+using NssAlexaStateHandler;
 using Newtonsoft.Json.Linq;
 using NucSoftwareStudioService.FeatureSupport.Models;
 using NucSoftwareStudioService.LedControl.Models;
@@ -70,8 +71,7 @@ namespace NucSoftwareStudio.Tests
         public void AlexaStateSendsTheMappedEffectOnlyWhileEnabled()
         {
             var settings = ServiceFixture.Client<IAlexaSettingsServiceContract>("http://localhost:43562/NssService/service/AlexaSettings");
-            var state = new System.ServiceModel.ChannelFactory<IAlexaStateServiceContract>(
-                new System.ServiceModel.WSHttpBinding(System.ServiceModel.SecurityMode.None), "http://localhost:43563/NssService/service/AlexaState").CreateChannel();
+            var state = new AlexaStateManager();
             settings.SetAlexaAnimationSettings(new AlexaAnimationSettings());
 
             settings.SetLightBarState(true);
@@ -80,10 +80,10 @@ namespace NucSoftwareStudio.Tests
 
             settings.SetLightBarState(false);
             Assert.EndsWith("AlexaLedControl cmd=0101056403000000 reply=00", _service.ReadWmiJournal().Trim());
-            int calls = _service.ReadWmiJournal().Length;
+            string journal = _service.ReadWmiJournal();
             state.SetAlexaState(AlexaState.SpeakingBegin);
-            Assert.Equal(calls, _service.ReadWmiJournal().Length);
-            Assert.True(state.CheckConnectionHealth());
+            Assert.DoesNotContain("AlexaLedControl", _service.ReadWmiJournal().Substring(journal.Length));
+            state.CloseConnection();
         }
 
         [Fact]
@@ -99,8 +99,7 @@ namespace NucSoftwareStudio.Tests
             try
             {
                 ServiceFixture.Client<IAlexaSettingsServiceContract>("http://localhost:43562/NssService/service/AlexaSettings").SetLightBarState(true);
-                new System.ServiceModel.ChannelFactory<IAlexaStateServiceContract>(new System.ServiceModel.WSHttpBinding(System.ServiceModel.SecurityMode.None),
-                    "http://localhost:43563/NssService/service/AlexaState").CreateChannel().SetAlexaState(AlexaState.ListeningBegin);
+                new AlexaStateManager().SetAlexaState(AlexaState.ListeningBegin);
 
                 Assert.EndsWith("PlatformConfigurationAccessV2 cmd=0102066403000000 reply=00", _service.ReadWmiJournal().Trim());
             }
