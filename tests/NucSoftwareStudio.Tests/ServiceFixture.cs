@@ -17,11 +17,13 @@ namespace NucSoftwareStudio.Tests
         public static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
         public readonly string Temp = Path.Combine(Path.GetTempPath(), "nss-service-" + Guid.NewGuid().ToString("N"));
         private Process _process;
+        public readonly SerialController Serial;
 
         public ServiceFixture()
         {
             Directory.CreateDirectory(Temp);
             File.Delete(Path.Combine(Folder, "LedServiceSettings"));
+            Serial = new SerialController(Folder);
             Start();
         }
 
@@ -43,8 +45,9 @@ namespace NucSoftwareStudio.Tests
             start.EnvironmentVariables["NSS_WMI_JOURNAL"] = WmiJournal;
             start.EnvironmentVariables["NSS_HID_JOURNAL"] = HidJournal;
             start.EnvironmentVariables["NSS_WMI_DATA"] = wmiData ?? Path.Combine(Folder, "nuc-wmi.json");
+            start.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(Folder, "libptyioctl.so");
             _process = Process.Start(start);
-            foreach (int port in new[] { 43564, 43566, 43568, 43563 })
+            foreach (int port in new[] { 43564, 43566, 43568, 43563, 43567 })
                 WaitForPort(port);
         }
 
@@ -99,6 +102,7 @@ namespace NucSoftwareStudio.Tests
         {
             if (!_process.HasExited)
                 Stop();
+            Serial.Dispose();
         }
     }
 
