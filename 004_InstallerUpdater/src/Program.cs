@@ -43,7 +43,7 @@ namespace InstallerUpdater
             {
 
 
-                string curDir = string.Format(@".\");
+                string curDir = Directory.GetCurrentDirectory();
                 Process proc = new Process();
                 proc.StartInfo.WorkingDirectory = curDir;
                 proc.StartInfo.FileName = HARVEST_BAT_PATH;
