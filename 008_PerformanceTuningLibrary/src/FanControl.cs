@@ -57,7 +57,7 @@ namespace PerformanceTuningLibrary
 				MaxTemperature = reply[2],
 				MinDutyCycle = reply[3],
 				MaxDutyCycle = reply[4],
-				FanOff = reply.Length > 5 && reply[5] == 1
+				FanOff = reply[5] == 1
 			};
 		}
 
