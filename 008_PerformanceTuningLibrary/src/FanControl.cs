@@ -70,9 +70,9 @@ namespace PerformanceTuningLibrary
 		//gives false.
 		public static bool SetFanCustom(AllFanSettings fanSettings)
 		{
-			List<string> fanTypes = SupportedFanTypes();
 			if (fanSettings?.FanSettings == null || fanSettings.FanSettings.Count == 0)
 				return false;
+			List<string> fanTypes = SupportedFanTypes();
 			foreach (FanProfile fan in fanSettings.FanSettings)
 			{
 				int index = fanTypes.IndexOf(fan.Name);

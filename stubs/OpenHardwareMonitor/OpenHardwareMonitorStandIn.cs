@@ -190,8 +190,11 @@ namespace OpenHardwareMonitor.Hardware
             if (_temperatures.Count == 0 && Directory.Exists("/sys/class/thermal"))
             {
                 string zone = Directory.GetDirectories("/sys/class/thermal", "thermal_zone*")
-                    .FirstOrDefault(z => (Read(Path.Combine(z, "type")) ?? "").IndexOf("pkg", StringComparison.OrdinalIgnoreCase) >= 0
-                                      || (Read(Path.Combine(z, "type")) ?? "").IndexOf("cpu", StringComparison.OrdinalIgnoreCase) >= 0);
+                    .FirstOrDefault(z =>
+                    {
+                        string type = Read(Path.Combine(z, "type")) ?? "";
+                        return type.IndexOf("pkg", StringComparison.OrdinalIgnoreCase) >= 0 || type.IndexOf("cpu", StringComparison.OrdinalIgnoreCase) >= 0;
+                    });
                 if (zone != null)
                     _temperatures.Add(new KeyValuePair<Sensor, string>(Add("CPU Package", SensorType.Temperature, 0), Path.Combine(zone, "temp")));
             }

@@ -79,11 +79,7 @@ namespace NucSoftwareStudio.Tests
         [Fact]
         public void WithoutAControllerTheCallsAnswerEmpty()
         {
-            var data = JObject.Parse(File.ReadAllText(Path.Combine(ServiceFixture.Folder, "nuc-wmi.json")));
-            data["classes"]["WIN32_PnPEntity"] = new JArray();
-            string noController = Path.Combine(_service.Temp, "no-controller-wmi.json");
-            File.WriteAllText(noController, data.ToString());
-            _service.Restart(noController);
+            _service.RestartWithData(data => data["classes"]["WIN32_PnPEntity"] = new JArray());
             try
             {
                 var arduino = ServiceFixture.Client<IArduinoServiceContract>("http://localhost:43567/NssService/service/Arduino");

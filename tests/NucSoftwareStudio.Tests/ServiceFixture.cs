@@ -4,6 +4,7 @@ using System.IO;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace NucSoftwareStudio.Tests
@@ -64,6 +65,16 @@ namespace NucSoftwareStudio.Tests
         {
             Stop();
             Start(wmiData);
+        }
+
+        /// <summary>Restarts the service on a copy of the emulated NUC's data that the test edits.</summary>
+        public void RestartWithData(Action<JObject> edit)
+        {
+            var data = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "nuc-wmi.json")));
+            edit(data);
+            string edited = Path.Combine(Temp, "edited-wmi.json");
+            File.WriteAllText(edited, data.ToString());
+            Restart(edited);
         }
 
         public static T Client<T>(string address)

@@ -89,13 +89,12 @@ namespace NucSoftwareStudio.Tests
         [Fact]
         public void AlexaStateFallsBackToTheLegacyBiosMethod()
         {
-            var data = JObject.Parse(File.ReadAllText(Path.Combine(ServiceFixture.Folder, "nuc-wmi.json")));
-            var methods = (JObject)data["methods"];
-            methods["PlatformConfigurationAccessV2"] = methods["AlexaLedControl"];
-            methods.Remove("AlexaLedControl");
-            string legacy = Path.Combine(_service.Temp, "legacy-wmi.json");
-            File.WriteAllText(legacy, data.ToString());
-            _service.Restart(legacy);
+            _service.RestartWithData(data =>
+            {
+                var methods = (JObject)data["methods"];
+                methods["PlatformConfigurationAccessV2"] = methods["AlexaLedControl"];
+                methods.Remove("AlexaLedControl");
+            });
             try
             {
                 ServiceFixture.Client<IAlexaSettingsServiceContract>("http://localhost:43562/NssService/service/AlexaSettings").SetLightBarState(true);
