@@ -111,11 +111,13 @@ namespace NucSoftwareStudio.Tests
         [Fact]
         public void StartAndStopAreLogged()
         {
+            string[] before = Directory.GetFiles(_service.EventLogFolder, "*.log", SearchOption.AllDirectories);
             _service.Restart();
 
-            string log = string.Join("\n", Directory.GetFiles(_service.EventLogFolder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+            string log = string.Join("\n", Directory.GetFiles(_service.EventLogFolder, "*.log", SearchOption.AllDirectories).Except(before).Select(File.ReadAllText));
             Assert.Contains("Starting NSS Service", log);
             Assert.Contains("Stopping NSS Service", log);
+            Assert.DoesNotContain("EntryType: 1", log.Split('\n'));
         }
 
         [Fact]
