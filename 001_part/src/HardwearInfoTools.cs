@@ -199,7 +199,7 @@ public class HardwearInfoTools : MonoBehaviour
                     {
                         HDD_TEMP.text = (computer.Hardware[i].Sensors[j].Value == null ? 0 : (int)computer.Hardware[i].Sensors[j].Value.Value) + "°C";
                     }
-                    if (computer.Hardware[i].Sensors[j].Name.Equals("Used Space") && computer.Hardware[i].Sensors[j].SensorType == SensorType.Data)
+                    if (computer.Hardware[i].Sensors[j].Name.Equals("Used Space") && computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
                     {
                         HDD_TEMP_P.text = (computer.Hardware[i].Sensors[j].Value == null ? 0 : (int)computer.Hardware[i].Sensors[j].Value.Value) + "%";
                         HDD_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : (float)computer.Hardware[i].Sensors[j].Value.Value / 100;

@@ -255,7 +255,7 @@ namespace OpenHardwareMonitor.Hardware
         }
     }
 
-    /// <summary>One fixed drive; "Used Space" is the percentage of it in use.</summary>
+    /// <summary>One fixed drive; "Used Space" is a load sensor, the percentage of it in use.</summary>
     internal class Drive : Hardware
     {
         private readonly DriveInfo _drive;
@@ -264,7 +264,7 @@ namespace OpenHardwareMonitor.Hardware
         public Drive(DriveInfo drive, int index) : base(drive.Name, HardwareType.HDD, "hdd/" + index)
         {
             _drive = drive;
-            _usedSpace = Add("Used Space", SensorType.Data, 0);
+            _usedSpace = Add("Used Space", SensorType.Load, 0);
         }
 
         public override void Update()
