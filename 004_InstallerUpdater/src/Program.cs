@@ -23,7 +23,7 @@ namespace InstallerUpdater
         /// <summary>
         /// The lookahead requires a literal CRLF and eight spaces before &lt;/DirectoryRef&gt;, so
         /// the harvest output must keep that exact line ending and indentation or the match fails
-        /// and an empty string is spliced in.
+        /// and the update stops before any file is written.
         /// </summary>
         const string SRC_DIR_PATTERN = "(?<=Name=\"Package\">)([\\S\\s]+)(?=</Directory>\r\n        </DirectoryRef>)";
         const string BUILD_DIR_PATTERN = "(?<=Id=\"INSTALLFOLDER\">)([\\S\\s]+)(?=</DirectoryRef>)";
@@ -51,6 +51,8 @@ namespace InstallerUpdater
                 proc.Start();
                 // Waits so out.wxs is fully written before it is read.
                 proc.WaitForExit();
+                if (proc.ExitCode != 0)
+                    throw new Exception("Harvest.bat failed with exit code " + proc.ExitCode);
                 
                 Console.WriteLine("Run Harvest.bat success!");
 
@@ -60,10 +62,11 @@ namespace InstallerUpdater
                                     .Replace(@"SourceDir\", "$(var.FileSourcePath)\\");
 
                 string replace_comp = GetString(input_txt, CMP_GRP_PATTERN);
+                if (replace_dir.Length == 0 || replace_comp.Length == 0)
+                    throw new InvalidDataException(INPUT_PATH + " does not have the harvest layout; nothing is updated.");
 
                 string out_txt = File.ReadAllText(OUTPUT_PATH);
-                // The directory block is replaced before the component group; if either capture
-                // came back empty, that section of Product.wxs is emptied.
+                // The directory block is replaced before the component group.
                 string output = Regex.Replace(Regex.Replace(out_txt, BUILD_DIR_PATTERN, replace_dir), CMP_GRP_PATTERN, replace_comp);
 
                 if (!string.IsNullOrEmpty(version))
@@ -88,9 +91,9 @@ namespace InstallerUpdater
             }
             catch (Exception ex)
             {
-                // Only the stack trace is printed, not the message, and the files written before
-                // the failure stay changed.
-                Console.WriteLine(ex.StackTrace.ToString());
+                // The files written before the failure stay changed; the exit code tells the build.
+                Console.WriteLine(ex.ToString());
+                Environment.ExitCode = 1;
             }
 
 
