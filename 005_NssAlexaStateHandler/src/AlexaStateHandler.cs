@@ -9,11 +9,13 @@ namespace NssAlexaStateHandler
   public class AlexaStateHandler : IAlexaStateHandler
   {
     private AlexaStateManager _stateManager;
+    private readonly Task _stateManagerCreation;
 
     public AlexaStateHandler()
     {
-      // Channel setup runs on a pool thread so constructing the export never waits on the service.
-      Task.Run(() =>
+      // Channel setup runs on a pool thread so constructing the export never waits on the service;
+      // state changes wait for it.
+      _stateManagerCreation = Task.Run(() =>
       {
         _stateManager = new AlexaStateManager();
       });
@@ -32,7 +34,7 @@ namespace NssAlexaStateHandler
 
     public async Task OnStateChangedAsync(AlexaState newState)
     {
-      var logTask = Task.Run(() => _stateManager.SetAlexaState(newState));
+      var logTask = _stateManagerCreation.ContinueWith(created => _stateManager.SetAlexaState(newState), TaskScheduler.Default);
 
       // Send failures are swallowed; they never reach the host.
       try

@@ -63,6 +63,7 @@ namespace NssAlexaStateHandler
       {
         // A CommunicationException leaves the factory faulted, so it is aborted rather than closed
         // and a fresh factory and channel replace it; the next tick retries.
+        isConnectionHealthy = false;
         _channelFactory.Abort();
         CreateChannel();
       }
@@ -87,9 +88,11 @@ namespace NssAlexaStateHandler
 
     public void CloseConnection()
     {
+      _timer.Dispose();
       if (_client != null)
       {
         ((ICommunicationObject)_client).Close();
+        _channelFactory.Close();
       }
     }
 

@@ -77,6 +77,13 @@ namespace NucSoftwareStudio.Tests
             settings.SetLightBarState(true);
             state.SetAlexaState(AlexaState.ThinkingBegin);
             Assert.EndsWith("AlexaLedControl cmd=0105066403000000 reply=00", _service.ReadWmiJournal().Trim());
+            for (int i = 0; i < 5; i++)
+            {
+                // The voice-assistant app may report a state right after it creates the handler.
+                string before = _service.ReadWmiJournal();
+                new AlexaStateHandler().OnStateChangedAsync(AlexaState.ListeningBegin).Wait();
+                Assert.EndsWith("AlexaLedControl cmd=0102066403000000 reply=00", _service.ReadWmiJournal().Substring(before.Length).Trim());
+            }
 
             settings.SetLightBarState(false);
             Assert.EndsWith("AlexaLedControl cmd=0101056403000000 reply=00", _service.ReadWmiJournal().Trim());
