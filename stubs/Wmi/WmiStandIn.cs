@@ -163,9 +163,13 @@ namespace System.Management
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class ManagementBaseObject
+    public class ManagementBaseObject : IDisposable
     {
         public PropertyDataCollection Properties { get; } = new PropertyDataCollection();
+
+        public void Dispose()
+        {
+        }
 
         public object this[string propertyName]
         {

@@ -65,13 +65,17 @@ namespace Infrastructure.WMI
 
                     // Only the first instance is invoked; its result is returned from inside the
                     // loop. With no instances the loop is skipped and the empty array is returned.
-                    foreach (ManagementObject cisdWmi_manObj in cisdWmi_klass.GetInstances().OfType<ManagementObject>())
+                    using (ManagementObjectCollection instances = cisdWmi_klass.GetInstances())
+                    foreach (ManagementObject cisdWmi_manObj in instances.OfType<ManagementObject>())
                     {
-                        return ParseResult(cisdWmi_manObj.InvokeMethod(CommandName, inParams, null));
+                        using (cisdWmi_manObj)
+                        using (ManagementBaseObject result = cisdWmi_manObj.InvokeMethod(CommandName, inParams, null))
+                            return ParseResult(result);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    logger?.Log(ex.Message, LogEventId.ErrorWmiCall, System.Diagnostics.EventLogEntryType.Error);
                 }
                 finally
                 {
