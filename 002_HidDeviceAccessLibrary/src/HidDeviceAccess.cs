@@ -36,6 +36,7 @@ namespace HidDeviceAccessLibrary
     private readonly ManagementEventWatcher watcherRemove = new ManagementEventWatcher();
 
     private bool _isEnabledAutoReconnect;
+    private readonly Task<bool> _initialConnect;
 
     //Command
     private readonly byte[] _getVersionCmd = { (byte)DefaultValue.GetVersionHeader, (byte)DefaultValue.ZeroPadding, (byte)DefaultValue.ZeroPadding, (byte)DefaultValue.ZeroPadding,
@@ -56,8 +57,8 @@ namespace HidDeviceAccessLibrary
       _isEnabledAutoReconnect = true;
 
       // The connect attempt is started but not awaited, so the instance can be returned before the
-      // device is open.
-      ConnectToDevice().ConfigureAwait(false);
+      // device is open; reads and writes wait for it.
+      _initialConnect = ConnectToDevice();
     }
 
     /// <summary>
@@ -143,6 +144,7 @@ namespace HidDeviceAccessLibrary
       uint num = 0;
 
       // Connect to device if not already connected
+      await Task.WhenAny(_initialConnect).ConfigureAwait(false);
       if (_device == null)
         await ConnectToDevice().ConfigureAwait(false);
 
@@ -174,6 +176,7 @@ namespace HidDeviceAccessLibrary
       byte[] message = null;
 
       // Connect to device if not already connected
+      await Task.WhenAny(_initialConnect).ConfigureAwait(false);
       if (_device == null)
         await ConnectToDevice().ConfigureAwait(false);
 
@@ -200,7 +203,7 @@ namespace HidDeviceAccessLibrary
     }
 
     /// <summary>
-    /// Only the first matching device is used. The WMI handlers are attached each time this runs.
+    /// Only the first matching device is used. The WMI handlers are attached once, however often this runs.
     /// </summary>
     private async Task<bool> InitializeDevice()
     {
@@ -240,7 +243,7 @@ namespace HidDeviceAccessLibrary
       if (_device != null)
         CloseCurrentlyConnectedDevice();
 
-      if (_deviceWatcher != null)
+      if (_deviceWatcher != null || _watcherStarted)
       {
         if (_watcherStarted)
         {
@@ -284,10 +287,12 @@ namespace HidDeviceAccessLibrary
     private void RegisterForDeviceWatcherEvents()
     {
       WqlEventQuery queryAdd = new WqlEventQuery("SELECT * FROM Win32_DeviceChangeEvent WHERE EventType = 2");
+      watcherAdd.EventArrived -= OnDeviceAdded;
       watcherAdd.EventArrived += OnDeviceAdded;
       watcherAdd.Query = queryAdd;
 
       WqlEventQuery queryRemove = new WqlEventQuery("SELECT * FROM Win32_DeviceChangeEvent WHERE EventType = 3");
+      watcherRemove.EventArrived -= OnDeviceRemoved;
       watcherRemove.EventArrived += OnDeviceRemoved;
       watcherRemove.Query = queryRemove;
     }
