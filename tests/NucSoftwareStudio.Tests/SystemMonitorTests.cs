@@ -66,7 +66,7 @@ namespace NucSoftwareStudio.Tests
             WmiData.Use(@"{ classes: {
                 Win32_LogicalDisk: [ { Name: 'C:', VolumeName: 'OS', 'DriveType:UInt32': 3, 'FreeSpace:UInt64': 53687091200, 'Size:UInt64': 214748364800 },
                                      { Name: 'E:', VolumeName: 'Stick', 'DriveType:UInt32': 2, 'FreeSpace:UInt64': 1, 'Size:UInt64': 2 } ],
-                MSFT_PhysicalDisk: [ { 'BusType:UInt16': 11, 'MediaType:UInt16': 3 } ] } }");
+                MSFT_PhysicalDisk: [ { 'BusType:UInt16': 7, 'MediaType:UInt16': 4 }, { 'BusType:UInt16': 11, 'MediaType:UInt16': 3 } ] } }");
 
             var drive = Assert.Single(new SystemMonitorLibrary.Hardware.Storage.Storage().GetStorageInformation());
 
@@ -80,6 +80,19 @@ namespace NucSoftwareStudio.Tests
                 Win32_LogicalDisk: [ { Name: 'C:', VolumeName: 'OS', 'DriveType:UInt32': 3, 'FreeSpace:UInt64': 1, 'Size:UInt64': 4 } ],
                 MSFT_PhysicalDisk: [ { 'BusType:UInt16': 11, 'MediaType:UInt16': 0 } ] } }");
             Assert.False(new SystemMonitorLibrary.Hardware.Storage.Storage().GetStorageInformation().Single().ContainsKey("InterfaceType"));
+        }
+
+        [Fact]
+        public void ASubscribeRightAfterCreationDeliversData()
+        {
+            WmiData.Use(File.ReadAllText(Path.Combine(ServiceFixture.Folder, "nuc-wmi.json")));
+            var callback = new SystemMonitorCallback();
+            var client = new SystemMonitorLibrary.Client.SystemMonitorLibraryClient(new Infrastructure.Logging.NssServiceLogger());
+
+            client.Subscribe(true, callback.SystemMonitorDataCallback);
+
+            Assert.True(callback.Received.Wait(20000));
+            client.Subscribe(false);
         }
 
         [Theory]

@@ -29,10 +29,11 @@ namespace SystemMonitorLibrary.Hardware.Battery
             bool isSupported = false;
 
             using (var managementObjectSearcher = new ManagementObjectSearcher(BatteryConst.BATTERY_QUERY))
+            using (var instances = managementObjectSearcher.Get())
             {
                 // With several batteries, each property keeps the value from the last battery
                 // listed.
-                foreach (var battery in managementObjectSearcher.Get().OfType<ManagementObject>())
+                foreach (var battery in instances.OfType<ManagementObject>())
                 {
                     foreach (var property in battery.Properties)
                     {

@@ -85,8 +85,9 @@ namespace SystemMonitorLibrary.Hardware.GPU
             else
             {
                 using (var managementObjectSearcher = new ManagementObjectSearcher(GpuConst.IGPU_NAME_QUERY))
+                using (var instances = managementObjectSearcher.Get())
                 {
-                    var videoControllers = managementObjectSearcher.Get().OfType<ManagementObject>().ToList();
+                    var videoControllers = instances.OfType<ManagementObject>().ToList();
                     foreach (var videoController in videoControllers)
                     {
                         var name = videoController[GpuConst.NAME_KEY].ToString();
@@ -105,8 +106,8 @@ namespace SystemMonitorLibrary.Hardware.GPU
             if (FanControl.CurrentEcVersion == ECVersion.V1 || FanControl.CurrentEcVersion == ECVersion.V0)
             {
                 using (var managementObjectSearcher = new ManagementObjectSearcher(GpuConst.IGPU_USAGE_QUERY))
+                using (var gpuPerformanceCounters = managementObjectSearcher.Get())
                 {
-                    var gpuPerformanceCounters = managementObjectSearcher.Get();
                     var gpuIds = new HashSet<string>();
 
                     var performanceMonitorEngines = new List<ManagementObject>();
@@ -276,8 +277,9 @@ namespace SystemMonitorLibrary.Hardware.GPU
             if (gpuList.Count == 0 && FanControl.CurrentEcVersion == ECVersion.V4)
             {
                 using (var managementObjectSearcher = new ManagementObjectSearcher(GpuConst.IGPU_NAME_QUERY))
+                using (var instances = managementObjectSearcher.Get())
                 {
-                    var gpuPerformanceCounters = managementObjectSearcher.Get().OfType<ManagementObject>();
+                    var gpuPerformanceCounters = instances.OfType<ManagementObject>();
 
                     foreach (var managementBaseObject in gpuPerformanceCounters)
                     {

@@ -24,11 +24,13 @@ namespace SystemMonitorLibrary.Hardware.Processor
             var objProcessorData = new Dictionary<string, string>();
 
             using (var objMos = new ManagementObjectSearcher("SELECT * FROM Win32_Processor"))
+            using (var instances = objMos.Get())
             {
-                foreach (ManagementObject objMo in objMos.Get().OfType<ManagementObject>())
+                foreach (ManagementObject objMo in instances.OfType<ManagementObject>())
                 {
                     // With several processors, the last name wins.
                     Helper.DictionaryCheckAssign(ref objProcessorData, "Name", (string)objMo["Name"]);
+                    objMo.Dispose();
                 }
             }
 

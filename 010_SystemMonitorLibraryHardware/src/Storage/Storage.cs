@@ -42,8 +42,9 @@ namespace SystemMonitorLibrary.Hardware.Storage
             var storageInformationList = new List<Dictionary<string, string>>();
 
             using (var searcher = new ManagementObjectSearcher(StorageConst.LOGICAL_DISK_QUERY))
+            using (var instances = searcher.Get())
             {
-                foreach (var query in searcher.Get().OfType<ManagementObject>())
+                foreach (var query in instances.OfType<ManagementObject>())
                 {
                     // WMI boxes DriveType as uint and FreeSpace/Size as ulong. Unboxing to any
                     // other type throws InvalidCastException.
@@ -67,10 +68,11 @@ namespace SystemMonitorLibrary.Hardware.Storage
             }
 
             using (var searcher = new ManagementObjectSearcher(StorageConst.PHYSICAL_DISK_QUERY_SCOPE, StorageConst.PHYSICAL_DISK_QUERY))
+            using (var instances = searcher.Get())
             {
-                foreach (var obj in searcher.Get().OfType<ManagementObject>())
+                foreach (var obj in instances.OfType<ManagementObject>())
                 {
-                    if (!obj[StorageConst.PHYSICAL_DISK_KEY_BUS_TYPE].ToString().Equals("USB"))
+                    if ((ushort)obj[StorageConst.PHYSICAL_DISK_KEY_BUS_TYPE] != (ushort)StorageInterfaceEnums.BusType.USB)
                     {
                         // Physical disks are not matched to particular logical drives. Every
                         // listed drive takes the first non-USB physical disk whose media and bus

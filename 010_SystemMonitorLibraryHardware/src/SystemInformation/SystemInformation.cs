@@ -13,10 +13,11 @@ namespace SystemMonitorLibrary.Hardware.SystemInformation
             // Every property is read through ToString, so a null property throws
             // NullReferenceException. The client then logs it and returns the previous result.
             using (var objMos = new ManagementObjectSearcher("root\\WMI", "SELECT * FROM MS_SystemInformation"))
+            using (var instances = objMos.Get())
             {
                 // With several instances the last one's values win. With none, the dictionary is
                 // returned empty.
-                foreach (ManagementObject objMo in objMos.Get().OfType<ManagementObject>())
+                foreach (ManagementObject objMo in instances.OfType<ManagementObject>())
                 {
                     Helper.DictionaryCheckAssign(ref objSystemInformationData, "Manufacturer", objMo["SystemManufacturer"].ToString());
                     Helper.DictionaryCheckAssign(ref objSystemInformationData, "ProductName", objMo["SystemProductName"].ToString());

@@ -59,13 +59,15 @@ namespace SystemMonitorLibrary.Client
         private readonly NssServiceLogger _logger;
         private Timer _timer;
         private int _timerInterval;
+        private readonly Task _setup;
         private const string SYSTEM_MONITOR_INTERVAL_CONFIG_KEY = "SystemMonitorInterval";
 
         public SystemMonitorDataCallback UpdateDataCallback;
 
         /// <summary>
         /// The Computer is opened synchronously, but the readers and the interval are built in a
-        /// background task. The constructor can therefore return before they exist.
+        /// background task. The constructor can therefore return before they exist; the first
+        /// subscribe waits for them.
         /// </summary>
         public SystemMonitorLibraryClient(NssServiceLogger logger)
         {
@@ -85,7 +87,7 @@ namespace SystemMonitorLibrary.Client
 
             // Updating every hardware item once primes the sensor values before the readers are
             // created.
-            Task.Run(() =>
+            _setup = Task.Run(() =>
             {
                 foreach (var hardwareItem in computer.Hardware)
                 {
@@ -108,7 +110,8 @@ namespace SystemMonitorLibrary.Client
                 // The setting is in seconds: "5" gives 5000 ms. Zero, negative or unparsable
                 // values give 2000 ms.
                 _timerInterval = (timerInterval > 0) ? (int)TimeSpan.FromSeconds(timerInterval).TotalMilliseconds : DEFAULT_MONITOR_UPDATE_INTERVAL;
-            }).ContinueWith(async (Task) =>
+            });
+            _setup.ContinueWith(async (Task) =>
             {
                 // One warm-up read after setup. Its result is not passed to any callback.
                 return await GetDataAsync().ConfigureAwait(false);
@@ -137,13 +140,14 @@ namespace SystemMonitorLibrary.Client
         }
 
         /// <summary>
-        /// The timer is created once and takes _timerInterval at that moment. Later subscribes only
-        /// re-enable it.
+        /// The timer is created once, after the setup, and takes _timerInterval at that moment.
+        /// Later subscribes only re-enable it.
         /// </summary>
         private void SetTimer()
         {
             if (_timer == null)
             {
+                _setup.Wait();
                 _timer = new Timer
                 {
                     Interval = _timerInterval,
@@ -155,8 +159,8 @@ namespace SystemMonitorLibrary.Client
         }
 
         /// <summary>
-        /// Each tick reads on its own task so the timer thread is not held. Reads can overlap when
-        /// one takes longer than the interval.
+        /// Each tick reads on its own task so the timer thread is not held; a failed tick is logged.
+        /// Reads can overlap when one takes longer than the interval.
         /// </summary>
         private void MonitorTimer_Tick(object sender, EventArgs e)
         {
@@ -166,7 +170,7 @@ namespace SystemMonitorLibrary.Client
                 var fanData = GetFanData();
                 // A null callback, as after unsubscribing, skips delivery.
                 UpdateDataCallback?.Invoke(fanData, data);
-            });
+            }).ContinueWith(tick => _logger.Log(tick.Exception.InnerException.Message, LogEventId.UnexpectedError, EventLogEntryType.Error), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private List<FanSpeed> GetFanData()
@@ -324,7 +328,7 @@ namespace SystemMonitorLibrary.Client
                catch (Exception e)
                {
                    _logger.Log(e.Message, LogEventId.UnexpectedError, EventLogEntryType.Error);
-                   iGPUCounter++;
+                   System.Threading.Interlocked.Increment(ref iGPUCounter);
                    return _integratedGpuInformation;
                }
            }).ConfigureAwait(false);
@@ -350,7 +354,7 @@ namespace SystemMonitorLibrary.Client
                 catch (Exception e)
                 {
                     _logger.Log(e.Message, LogEventId.UnexpectedError, EventLogEntryType.Error);
-                    dGPUCounter++;
+                    System.Threading.Interlocked.Increment(ref dGPUCounter);
                     return _discreteGpuInformation;
                 }
             }).ConfigureAwait(false);
