@@ -92,18 +92,19 @@ namespace SerialDeviceAccessLibrary
         /// </summary>
         public SerialDeviceAccess()
         {
-            // Uses Add, so a second construction throws on duplicate keys. Construct through
-            // GetSerialDeviceAccessInstance or the null checks only.
+            // Every construction puts the cached channel and palette state back to the device's
+            // reset values. Construct through GetSerialDeviceAccessInstance or the locked null checks.
             foreach (var channel in _ledChannelType)
             {
-                _LEDStatus.Add(Convert.ToByte(channel), new LedPattern( Convert.ToByte(channel),
+                _LEDStatus[Convert.ToByte(channel)] = new LedPattern( Convert.ToByte(channel),
                         DataWriterObjectSettings.ChannelDefaultPatternIndex,
                         0,
                         DataWriterObjectSettings.ChannelDefaultBrightness,
                         DataWriterObjectSettings.ChannelDefaultSpeed,
-                        DataWriterObjectSettings.ChannelDefaultRainBow));
+                        DataWriterObjectSettings.ChannelDefaultRainBow);
             }
 
+            _paletteStatus.Clear();
             // The seven entries are indexed 0–6 as palette C1–C7. TranslateLedPatternToMsg and
             // TranslateMsgToLedPattern depend on this count and order.
             _paletteStatus.Add(DataWriterObjectSettings.C1DefaultValue);
@@ -123,11 +124,10 @@ namespace SerialDeviceAccessLibrary
         {
             var isSuccess = false;
 
-            // When a port object already exists, a new one is created and configured and its
-            // result is returned, but Open is not called on this path.
+            // A port object that already exists is closed before a new one is created and opened.
             if (IsDeviceConnected)
             {
-                return InitializeDevice();
+                DisconnectFromDevice();
             }
 
             if (InitializeDevice())
@@ -190,45 +190,55 @@ namespace SerialDeviceAccessLibrary
 
         public static void SetLEDPattern(List<LedPattern> patternList )
         {
-            // Marks sending as in progress before the buffers change, so GetCurrentPatterns waits
-            // on this batch.
-            _isSendFinished = false;
+            // The buffers change under the lock that the writer thread swaps them under.
+            lock (_bufferLock)
+            {
+                // Marks sending as in progress before the buffers change, so GetCurrentPatterns waits
+                // on this batch.
+                _isSendFinished = false;
 
-            if (_serialDeviceAccess == null)
-            {
-                _serialDeviceAccess = new SerialDeviceAccess();
-            }
-            //如果上次發送完成Device，並且 Send Buffer不為空
-            if (patternListSendingBuffer != null)
-            {
-                //就把這次傳輸丟進Pending Buffer(等待下次傳送的Buffer)
-                patternListPendingBuffer = patternList;
-            }
-            else  //否則
-            {
-                //直接存入 數據到目前賦值給發送的Buffer
-                patternListSendingBuffer = patternList;
-            }
+                lock (_singletonCreationLock)
+                {
+                    if (_serialDeviceAccess == null)
+                    {
+                        _serialDeviceAccess = new SerialDeviceAccess();
+                    }
+                }
+                //如果上次發送完成Device，並且 Send Buffer不為空
+                if (patternListSendingBuffer != null)
+                {
+                    //就把這次傳輸丟進Pending Buffer(等待下次傳送的Buffer)
+                    patternListPendingBuffer = patternList;
+                }
+                else  //否則
+                {
+                    // The writer thread has ended its last batch; it is let exit before a new one
+                    // takes this batch.
+                    _writeThread?.Join();
+                    //直接存入 數據到目前賦值給發送的Buffer
+                    patternListSendingBuffer = patternList;
+                }
 
-            if (_writeThread == null)
-            {
-                _writeThread=new Thread(_setDevice);
-            }
+                if (_writeThread == null)
+                {
+                    _writeThread=new Thread(_setDevice);
+                }
 
-            // A finished thread cannot be restarted, so a new Thread object is created for the
-            // next batch.
-            if (_writeThread.ThreadState == ThreadState.Stopped )
-            {
+                // A finished thread cannot be restarted, so a new Thread object is created for the
+                // next batch.
+                if (_writeThread.ThreadState == ThreadState.Stopped )
+                {
 
-                _writeThread.Abort();
-                _writeThread = new Thread(_setDevice);
-            }
+                    _writeThread.Abort();
+                    _writeThread = new Thread(_setDevice);
+                }
 
-            // Starts the thread only when it is unstarted, so a running thread picks up the
-            // pending buffer itself.
-            if (_writeThread.ThreadState == ThreadState.Unstarted)
-            {
-                _writeThread.Start();
+                // Starts the thread only when it is unstarted, so a running thread picks up the
+                // pending buffer itself.
+                if (_writeThread.ThreadState == ThreadState.Unstarted)
+                {
+                    _writeThread.Start();
+                }
             }
         }
 
@@ -268,9 +278,12 @@ namespace SerialDeviceAccessLibrary
             // Waits one second before querying so that earlier commands settle.
             Thread.Sleep(1000);
 
-            if (_serialDeviceAccess == null)
+            lock (_singletonCreationLock)
             {
-                _serialDeviceAccess = new SerialDeviceAccess();
+                if (_serialDeviceAccess == null)
+                {
+                    _serialDeviceAccess = new SerialDeviceAccess();
+                }
             }
 
 
@@ -432,9 +445,14 @@ namespace SerialDeviceAccessLibrary
                 SendCommandDelayTime();
 
 
-                // The device is reset, so both mode flags are cleared to match.
+                // The device is reset, so both mode flags are cleared to match, and a new instance
+                // puts the cached channel and palette state back to the reset values.
                 _isPattern8 = false;
                 _isPattern9 = false;
+                lock (_singletonCreationLock)
+                {
+                    _serialDeviceAccess = new SerialDeviceAccess();
+                }
             }
             return true;
         }
@@ -796,11 +814,11 @@ namespace SerialDeviceAccessLibrary
                 // Pattern 8 sends the same V: brightness to every channel A–D.
                 foreach (var i in _ledChannelType)
                 {
-                    bytesChannel = ConvertStringtoUTF8ByteArray(i.ToString());
+                    var bytesEachChannel = ConvertStringtoUTF8ByteArray(i.ToString());
 
 
                     //Write the V: for max brightness setting
-                    var byteArrayMessage = CombineByteArray(bytesChannel,
+                    var byteArrayMessage = CombineByteArray(bytesEachChannel,
                         ConvertStringtoUTF8ByteArray("V:"),
                         ConvertStringtoUTF8ByteArray(ledPattern.MaxBrightness.ToString()), cLF);
 
@@ -1212,8 +1230,8 @@ namespace SerialDeviceAccessLibrary
             {
                 if (_serialDeviceAccess == null)
                 {
-                    // Double-checked creation under a lock. The other null checks in SetLEDPattern
-                    // and GetCurrentPatternsV2 do not take this lock.
+                    // Double-checked creation under a lock, the one that the null checks in
+                    // SetLEDPattern and GetCurrentPatternsV2 take.
                     lock (_singletonCreationLock)
                     {
                         if (_serialDeviceAccess == null)
@@ -1242,7 +1260,8 @@ namespace SerialDeviceAccessLibrary
         /// </summary>
         static void ReadEventClose()
         {
-            _serialPort.DataReceived -= new SerialDataReceivedEventHandler(DataReceivedHandler);
+            if (_serialPort != null)
+                _serialPort.DataReceived -= new SerialDataReceivedEventHandler(DataReceivedHandler);
         }
 
 
@@ -1352,6 +1371,10 @@ namespace SerialDeviceAccessLibrary
         private static uint DeviceWrite(byte[] message)
         {
             ReconnectDevice();
+            if (!IsDeviceConnected)
+            {
+                throw new ArgumentException("[Error] please connect device first.");
+            }
 
             _serialPort.Write(message, 0x00, message.Length);
 
@@ -1417,10 +1440,9 @@ namespace SerialDeviceAccessLibrary
         {
 
             // Using LINQ + classic WMI
-            var searcher = new ManagementObjectSearcher("SELECT * FROM WIN32_PnPEntity");
-
-
-            foreach (ManagementObject com in searcher.Get().OfType<ManagementObject>())
+            using (var searcher = new ManagementObjectSearcher("SELECT * FROM WIN32_PnPEntity"))
+            using (var instances = searcher.Get())
+            foreach (ManagementObject com in instances.OfType<ManagementObject>())
             {
                 // Only PnP entries whose caption contains "(COM" count as serial ports.
                 if (com["Caption"] != null && com["Caption"].ToString().Contains("(COM"))
@@ -1443,7 +1465,7 @@ namespace SerialDeviceAccessLibrary
                         if (vid == _vid && pid == _pid)
                         {
                             int start = pnpDeviceId.IndexOf("(COM");
-                            int end = pnpDeviceId.IndexOf(")");
+                            int end = pnpDeviceId.IndexOf(")", start);
 
                             // Extracts the port name between the parentheses. For example, "...
                             // (COM3)" gives "com3".

@@ -108,7 +108,7 @@ namespace NucSoftwareStudio.Tests
             string previous = Environment.CurrentDirectory;
             Environment.SetEnvironmentVariable("NSS_WMI_DATA", Path.Combine(ServiceFixture.Folder, "nuc-wmi.json"));
             Environment.CurrentDirectory = folder;
-            using (new SerialController(folder))
+            using (var controller = new SerialController(folder))
             {
                 try
                 {
@@ -116,11 +116,18 @@ namespace NucSoftwareStudio.Tests
                     Assert.True(SerialDeviceAccess.ConnectToDevice());
                     Assert.Equal(new byte[] { 8, 8, 8, 8 }, SerialDeviceAccess.GetLedConnectionStatus());
 
-                    SerialDeviceAccess.SetLEDPattern(new List<SerialDeviceAccessLibrary.LedPattern> { new SerialDeviceAccessLibrary.LedPattern((byte)'A', 8, 3) });
+                    var eight = new List<SerialDeviceAccessLibrary.LedPattern> { new SerialDeviceAccessLibrary.LedPattern((byte)'A', 8, 3) };
+                    SerialDeviceAccess.SetLEDPattern(eight);
+                    SerialDeviceAccess.SetLEDPattern(eight);
                     SerialDeviceAccess.GetCurrentPatternsV2();
                     Assert.Equal(8, SerialDeviceAccess.GetNowLEDPatternIndex());
+                    Assert.Single(File.ReadAllLines(controller.Journal), "AP8");
                     SerialDeviceAccess.ResetAllPattern();
                     Assert.Equal(0, SerialDeviceAccess.GetNowLEDPatternIndex());
+
+                    // The same pattern as before the reset reaches the controller again.
+                    SerialDeviceAccess.SetLEDPattern(eight);
+                    Assert.Equal(8, SerialDeviceAccess.GetCurrentPatternsV2().LedPatternList[0].PatternIndex);
                 }
                 finally
                 {
