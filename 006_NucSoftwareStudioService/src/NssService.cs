@@ -40,7 +40,7 @@ namespace NucSoftwareStudioService
                 _ledManager = new ServiceLedManager(_logger, _appSettingsManager.SupportedFeatures);
                 _sysMonitor = new SystemMonitorManager(_logger);
                 _sysPerformance = new PerformanceTuningManager(_logger);
-            });
+            }).ContinueWith(start => _logger.Log(start.Exception.InnerException.Message, LogEventId.UnexpectedError, EventLogEntryType.Error), TaskContinuationOptions.OnlyOnFaulted);
         }
         protected override void OnStop()
         {

@@ -138,3 +138,25 @@ namespace NucSoftwareStudio.Tests
         }
     }
 }
+
+namespace NucSoftwareStudio.Tests
+{
+    /// <summary>The in-memory controller that ArduinoMockService drives.</summary>
+    public class SerialDeviceAccessMockTests
+    {
+        private static List<SerialDeviceAccessLibrary.LedPattern> Pattern(char channel, byte index) =>
+            new List<SerialDeviceAccessLibrary.LedPattern> { new SerialDeviceAccessLibrary.LedPattern((byte)channel, index, 5) };
+
+        [Fact]
+        public void PatternNineAfterPatternEightDrivesChannelsBToD()
+        {
+            var mock = new NucSoftwareStudioService.Arduino.SerialDeviceAccessMock();
+            mock.SetLEDPattern(Pattern('B', 9));
+            mock.SetLEDPattern(Pattern('A', 8));
+
+            var status = mock.SetLEDPattern(Pattern('B', 9));
+
+            Assert.Equal(new byte[] { 1, 9, 9, 9 }, status.LedPatternList.Select(p => p.PatternIndex).ToArray());
+        }
+    }
+}

@@ -34,8 +34,8 @@ namespace NucSoftwareStudio.Tests
 
         public string ReadWmiJournal() => File.Exists(WmiJournal) ? File.ReadAllText(WmiJournal) : string.Empty;
 
-        /// <summary>Starts the service, with another WMI data file if given, and waits for its endpoints.</summary>
-        public void Start(string wmiData = null)
+        /// <summary>Starts the service, with another WMI data file or registry folder if given, and waits for its endpoints.</summary>
+        public void Start(string wmiData = null, string registry = null)
         {
             var start = new ProcessStartInfo("mono-service", $"--debug -l:{Path.Combine(Temp, "nss.lock")} NucSoftwareStudioService.exe")
             {
@@ -47,8 +47,10 @@ namespace NucSoftwareStudio.Tests
             start.EnvironmentVariables["NSS_HID_JOURNAL"] = HidJournal;
             start.EnvironmentVariables["NSS_WMI_DATA"] = wmiData ?? Path.Combine(Folder, "nuc-wmi.json");
             start.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(Folder, "libptyioctl.so");
+            if (registry != null)
+                start.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry;
             _process = Process.Start(start);
-            foreach (int port in new[] { 43564, 43566, 43568, 43563, 43567 })
+            foreach (int port in registry == null ? new[] { 43564, 43566, 43568, 43563, 43567 } : new[] { 43564, 43566, 43568, 43567 })
                 WaitForPort(port);
         }
 

@@ -116,6 +116,22 @@ namespace NucSoftwareStudio.Tests
         }
 
         [Fact]
+        public void WithoutAWritableRegistryTheOtherEndpointsStillOpen()
+        {
+            _service.Stop();
+            try
+            {
+                _service.Start(registry: "/dev/null/registry");
+
+                Assert.NotEmpty(ServiceFixture.Client<IAppSettingsServiceContract>("http://localhost:43564/NssService/service/AppSettings").GetSupportedFeatures());
+            }
+            finally
+            {
+                _service.Restart();
+            }
+        }
+
+        [Fact]
         public void StartAndStopAreLogged()
         {
             string[] before = Directory.GetFiles(_service.EventLogFolder, "*.log", SearchOption.AllDirectories);

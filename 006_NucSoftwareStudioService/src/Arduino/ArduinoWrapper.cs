@@ -62,12 +62,14 @@ namespace NucSoftwareStudioService.Arduino
 
             try
             {
-                // Exceptions leave Connected unchanged, so the next call tries again.
+                // Exceptions leave Connected unchanged, so the next call tries again; SerialPortError
+                // takes their message.
                 Connected = SerialDeviceAccess.ConnectToDevice();
                 SerialPortError = SerialDeviceAccess.SerialPortError;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                SerialPortError = e.Message;
             }
         }
 

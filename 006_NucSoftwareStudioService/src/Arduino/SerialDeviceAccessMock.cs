@@ -151,6 +151,8 @@ namespace NucSoftwareStudioService.Arduino
                 channel.Palette = new List<byte> { 0 };
             }
             _isPattern8 = true;
+            // Pattern 8 drives channel A as well, so pattern 9 is left.
+            _isPattern9 = false;
 
             return true;
         }
@@ -214,13 +216,11 @@ namespace NucSoftwareStudioService.Arduino
                 // Patterns 5, 6 and 7 share one palette across every channel that uses them.
                 if (ThreeColorPattern(ledPattern.PatternIndex))
                 {
-                    // Finds a channel already on the same index; when none exists the palette sent
-                    // in is used unchanged.
-                    var tempPattern = _currentPatterns.Find(x => x.PatternIndex == ledPattern.PatternIndex);
+                    // Finds a channel already on a three-colour pattern; when none exists the palette
+                    // sent in is used unchanged. Another three-colour pattern takes its palette.
+                    var tempPattern = _currentPatterns.Find(x => ThreeColorPattern(x.PatternIndex));
                     if (tempPattern != null)
                     {
-                        // The Find above matched on this index, so this comparison is always false
-                        // and only the else branch runs.
                         if (ledPattern.PatternIndex != tempPattern.PatternIndex)
                         {
                             var threeColorPalette = CurrentThreeColorPalette();

@@ -39,13 +39,14 @@ namespace NucSoftwareStudioService.ENE
             SerialDeviceAccess.SetDeviceInfo(ENE_VID, ENE_PID);
             try
             {
-                // Exceptions are swallowed; Connected and SerialPortError then keep their previous
-                // values.
+                // On an exception Connected keeps its previous value and SerialPortError takes its
+                // message.
                 Connected = SerialDeviceAccess.ConnectToDevice();
                 SerialPortError = SerialDeviceAccess.SerialPortError;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                SerialPortError = e.Message;
             }
         }
 

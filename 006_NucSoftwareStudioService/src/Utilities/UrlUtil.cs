@@ -24,10 +24,10 @@ namespace NucSoftwareStudioService.Utilities
                                        | UriComponents.Path
                                        | UriComponents.Query
                                        | UriComponents.Fragment, UriFormat.UriEscaped)
-                          .Replace(uri.Scheme, scheme);
+                          .Substring(uri.Scheme.Length).Insert(0, scheme);
             }
             else
-                return uriStr.Replace(uri.Scheme, scheme);
+                return scheme + uriStr.Substring(uri.Scheme.Length);
         }
         /// <summary>
         /// Order must stay aligned with ConvType: 0 http, 1 net.pipe, 2 net.tcp.

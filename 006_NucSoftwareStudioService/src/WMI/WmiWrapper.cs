@@ -52,10 +52,12 @@ namespace NucSoftwareStudioService.WMI
                     inParams[WMI_METHOD_COMMAND_NAME] = (UInt64)BitConverter.ToUInt64(Parameters, 0);
                 }
 
-                var mo = mc.GetInstances().OfType<ManagementObject>();
-                foreach (var instance in mo)
+                using (var instances = mc.GetInstances())
+                foreach (var instance in instances.OfType<ManagementObject>())
                 {
-                    return ParseResults(instance.InvokeMethod(CommandName, inParams, null));
+                    using (instance)
+                    using (var results = instance.InvokeMethod(CommandName, inParams, null))
+                        return ParseResults(results);
                 }
             }
             catch (Exception x)

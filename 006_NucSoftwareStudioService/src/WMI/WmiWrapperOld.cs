@@ -72,13 +72,16 @@ namespace NucSoftwareStudioService.WMI
 
                 // Only the first instance is invoked; with no instances the loop never runs and
                 // the empty array is returned.
-                ManagementObjectCollection instances = mClass.GetInstances();
+                using (ManagementObjectCollection instances = mClass.GetInstances())
                 foreach (ManagementObject instance in instances.OfType<ManagementObject>())
                 {
-                    ManagementBaseObject methodOutput = instance.InvokeMethod(CommandName, inParams, null);
-                    byte[] results = ParseResults(methodOutput);
+                    using (instance)
+                    using (ManagementBaseObject methodOutput = instance.InvokeMethod(CommandName, inParams, null))
+                    {
+                        byte[] results = ParseResults(methodOutput);
 
-                    return results;
+                        return results;
+                    }
                 }
             }
             catch (Exception e)

@@ -33,8 +33,9 @@ namespace NucSoftwareStudioService.FeatureSupport.Models
 
         ~ServiceAppSettingsManager()
         {
-            // Throws during finalization if the host was never created.
-            _wcfSettingsServiceHost.Close();
+            // A host that was never created or failed to open is not closed.
+            if (_wcfSettingsServiceHost?.State == CommunicationState.Opened)
+                _wcfSettingsServiceHost.Close();
         }
 
         private void OpenWcfServices()

@@ -55,13 +55,16 @@ namespace NucSoftwareStudioService.LedControl.Models
         }
 
         /// <summary>
-        /// Closes hosts only during finalization, and the Arduino host is not among them.
+        /// Closes hosts only during finalization; the Arduino host only if it opened, since its
+        /// open failure escapes the constructor.
         /// </summary>
         ~ServiceLedManager()
         {
             _wcfAlexaSettingsServiceHost?.Close();
             _wcfAlexaStateServiceHost?.Close();
             _wcfNucLedServiceHost?.Close();
+            if (_wcfArduinoServiceHost?.State == CommunicationState.Opened)
+                _wcfArduinoServiceHost.Close();
         }
 
         /// <summary>
@@ -109,6 +112,10 @@ namespace NucSoftwareStudioService.LedControl.Models
                             SetSavedSettings(settings);
                         }
                     }
+                }
+                else
+                {
+                    settings.LedInterface = GetAlexaLightBarInterface();
                 }
             }
             else
@@ -229,8 +236,8 @@ namespace NucSoftwareStudioService.LedControl.Models
                     _wcfArduinoServiceHost.Open();
                 }
 
-                //Alexa
-                if (feature.SupportedInterfaces.Contains(FeatureInterfaceType.Alexa))
+                //Alexa, when its services exist
+                if (feature.SupportedInterfaces.Contains(FeatureInterfaceType.Alexa) && _alexaStateService != null)
                 {
                     _wcfAlexaSettingsServiceHost = new ServiceHost(_alexaSettingsService,
                         new Uri("http://localhost:43562/NssService/service/AlexaSettings"));
