@@ -48,7 +48,7 @@ namespace NucSoftwareStudioService.LedControl.Models
                 _alexaSettingsService = new AlexaSettingsService(settings, SetSavedSettings, _alexaStateService.EnableAlexa, _alexaStateService.TuneAlexaEffects);
             }
 
-            _nucLedService = new NucLedService();
+            _nucLedService = new NucLedService(_logger);
             _arduinoService = new ArduinoService();
 
             OpenWcfServices();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.ServiceModel;
+using Infrastructure.Logging;
 using NucSoftwareStudioService.Wcf;
 using NucSoftwareStudioService.WMI;
 
@@ -9,12 +10,19 @@ namespace NucSoftwareStudioService.LedControl.Services
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public class NucLedService : INucLedServiceContract
     {
+        private readonly NssServiceLogger _logger;
+
+        public NucLedService(NssServiceLogger logger)
+        {
+            _logger = logger;
+        }
+
         public byte[] LedCommand(string CommandName, byte[] Parameters)
         {
             try
             {
                 //Any other led commands we need to send
-                return WmiWrapper.WmiCall(CommandName, Parameters);
+                return WmiWrapper.WmiCall(CommandName, Parameters, _logger);
             }
             catch (Exception)
             {
