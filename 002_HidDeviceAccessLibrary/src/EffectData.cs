@@ -35,14 +35,13 @@ namespace HidDeviceAccessLibrary
     }
 
     /// <summary>
-    /// Defaults match DefaultValue except Speed, which uses the SpeedFixValue of 11 rather than
-    /// SpeedDefaultValue.
+    /// Defaults come from DefaultValue; Speed uses SpeedFixValue rather than SpeedDefaultValue.
     /// </summary>
     public EffectData()
     {
-      LedStatus = 2;
+      LedStatus = DefaultValue.ControlDefaultValue;
       Effect = DefaultValue.EffectDefaultValue;
-      Speed = 11;
+      Speed = DefaultValue.SpeedFixValue;
       Light = DefaultValue.LightDefaultValue;
       Direction = DefaultValue.DirectionDefaultValue;
     }

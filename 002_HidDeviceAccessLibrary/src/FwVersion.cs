@@ -13,15 +13,15 @@ namespace HidDeviceAccessLibrary
     public uint CustomVer { get; }
 
     /// <summary>
-    /// Bytes 0 and 1 are skipped; the four version parts sit at indexes 2 to 5, so msg must hold at
-    /// least 6 bytes.
+    /// Bytes 0 and 1 are skipped; the four version parts sit at the DefaultValue version indexes 2
+    /// to 5, so msg must hold at least 6 bytes.
     /// </summary>
     public FwVersion(byte[] msg)
     {
-      HighVer = msg[2];
-      LowVer = msg[3];
-      TestVer = msg[4];
-      CustomVer = msg[5];
+      HighVer = msg[DefaultValue.HighVersionIndex];
+      LowVer = msg[DefaultValue.LowVersionIndex];
+      TestVer = msg[DefaultValue.TestVersionIndex];
+      CustomVer = msg[DefaultValue.CustomVersionIndex];
     }
   }
 }

@@ -141,7 +141,7 @@ namespace HidDeviceAccessLibrary
     /// </summary>
     private async Task<uint> DeviceWriteAsync(byte[] message)
     {
-      uint num = 0;
+      uint bytesSent = 0;
 
       // Connect to device if not already connected
       await Task.WhenAny(_initialConnect).ConfigureAwait(false);
@@ -161,14 +161,14 @@ namespace HidDeviceAccessLibrary
           _dataWriterObject.WriteBytes(message);
 
           report.Data = _dataWriterObject.DetachBuffer();
-          num = await _device.SendFeatureReportAsync(report);
+          bytesSent = await _device.SendFeatureReportAsync(report);
 
         }
         catch (Exception ex) { }
         finally { _dataWriterObject?.DetachStream(); _dataWriterObject = null; }
       }
 
-      return num;
+      return bytesSent;
     }
 
     private async Task<byte[]> DeviceReadAsync()
