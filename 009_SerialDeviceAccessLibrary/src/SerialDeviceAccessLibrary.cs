@@ -45,8 +45,8 @@ namespace SerialDeviceAccessLibrary
         /// <summary>
         ///  LED control box VID and PID
         /// </summary>
-        private static string _vid = "067B";
-        private static string _pid = "2323";
+        private static string _vid = DeviceInfo.vidID;
+        private static string _pid = DeviceInfo.pidID;
 
         /// <summary>
         ///  Singleton check for LED controller class
@@ -100,8 +100,8 @@ namespace SerialDeviceAccessLibrary
                         DataWriterObjectSettings.ChannelDefaultPatternIndex,
                         0,
                         DataWriterObjectSettings.ChannelDefaultBrightness,
-                        DataWriterObjectSettings.ChannelDefaultSpeed,
-                        DataWriterObjectSettings.ChannelDefaultRainBow);
+                        DataWriterObjectSettings.ChannelDefaultRainBow,
+                        DataWriterObjectSettings.ChannelDefaultSpeed);
             }
 
             _paletteStatus.Clear();
@@ -267,7 +267,7 @@ namespace SerialDeviceAccessLibrary
                 throw new ArgumentException("[Error] please connect device first.");
             }
 
-            DeviceWrite(ConvertStringtoUTF8ByteArray("STA?\n"));
+            DeviceWrite(ConvertStringtoUTF8ByteArray(DeviceControlCommand.GetCurrentLEDPatternInfoCMD));
 
             SendCommandDelayTime();
         }
@@ -308,7 +308,7 @@ namespace SerialDeviceAccessLibrary
                 throw new ArgumentException("[Error] please connect device first.");
             }
 
-            DeviceWrite(ConvertStringtoUTF8ByteArray("STA?\n"));
+            DeviceWrite(ConvertStringtoUTF8ByteArray(DeviceControlCommand.GetCurrentLEDPatternInfoCMD));
 
             SendCommandDelayTime();
 
@@ -383,7 +383,7 @@ namespace SerialDeviceAccessLibrary
         {
             if (IsDeviceConnected)
             {
-                DeviceWrite(ConvertStringtoUTF8ByteArray("AUTONUM?\n"));
+                DeviceWrite(ConvertStringtoUTF8ByteArray(DeviceControlCommand.AutoNum));
             }
 
             if (IsDeviceConnected)
@@ -414,7 +414,7 @@ namespace SerialDeviceAccessLibrary
             {
                 // Waits 1.8 s before sending ID? so that earlier device output has passed.
                 Thread.Sleep(1800);
-                DeviceWrite(ConvertStringtoUTF8ByteArray("ID?\n"));
+                DeviceWrite(ConvertStringtoUTF8ByteArray(DeviceControlCommand.GetControllerIDInfoCMD));
             }
             else
             {
@@ -440,7 +440,7 @@ namespace SerialDeviceAccessLibrary
         {
             if (IsDeviceConnected)
             {
-                DeviceWrite(ConvertStringtoUTF8ByteArray("RST\n"));
+                DeviceWrite(ConvertStringtoUTF8ByteArray(DeviceControlCommand.ResetAllPatternCMD));
 
                 SendCommandDelayTime();
 
@@ -502,7 +502,7 @@ namespace SerialDeviceAccessLibrary
                 }
 
                 //BTN:0抬起是關
-                DeviceWrite(ConvertStringtoUTF8ByteArray("BTN:0\n"));
+                DeviceWrite(ConvertStringtoUTF8ByteArray(DeviceControlCommand.DisableAll));
 
 
 
@@ -522,7 +522,7 @@ namespace SerialDeviceAccessLibrary
         {
             if (IsDeviceConnected)
             {
-                DeviceWrite(ConvertStringtoUTF8ByteArray("BTN:1\n"));
+                DeviceWrite(ConvertStringtoUTF8ByteArray(DeviceControlCommand.EnableAll));
                 SendCommandDelayTime();
             }
             return true;
@@ -573,14 +573,14 @@ namespace SerialDeviceAccessLibrary
         {
             if (!_isPattern9)
             {
-                var cLineFeed = ConvertStringtoUTF8ByteArray("\n");
-                var nowTime = DeviceWrite(CombineByteArray(
-                    ConvertStringtoUTF8ByteArray("A"), ConvertStringtoUTF8ByteArray("P"),
+                var cLineFeed = ConvertStringtoUTF8ByteArray(DeviceControlCommand.EndCMDSymbol);
+                var writtenLength = DeviceWrite(CombineByteArray(
+                    ConvertStringtoUTF8ByteArray("A"), ConvertStringtoUTF8ByteArray(DeviceControlCommand.SelectPresetPatternCMD),
                     ConvertStringtoUTF8ByteArray("9"), cLineFeed));
 
                 SendCommandDelayTime();
 
-                if (nowTime <= 0)
+                if (writtenLength <= 0)
                 {
                     throw new ArgumentException("[Error] write data to device.");
                 }
@@ -599,14 +599,14 @@ namespace SerialDeviceAccessLibrary
         {
             if (_isPattern9)
             {
-                var cLineFeed = ConvertStringtoUTF8ByteArray("\n");
-                var nowTime = DeviceWrite(CombineByteArray(
-                    ConvertStringtoUTF8ByteArray("B"), ConvertStringtoUTF8ByteArray("P"),
+                var cLineFeed = ConvertStringtoUTF8ByteArray(DeviceControlCommand.EndCMDSymbol);
+                var writtenLength = DeviceWrite(CombineByteArray(
+                    ConvertStringtoUTF8ByteArray("B"), ConvertStringtoUTF8ByteArray(DeviceControlCommand.SelectPresetPatternCMD),
                     ConvertStringtoUTF8ByteArray("1"), cLineFeed));
 
                 SendCommandDelayTime();
 
-                if (nowTime <= 0)
+                if (writtenLength <= 0)
                 {
                     throw new ArgumentException("[Error] write data to device.");
                 }
@@ -625,15 +625,15 @@ namespace SerialDeviceAccessLibrary
         {
             if (_isPattern8)
             {
-                var cLineFeed = ConvertStringtoUTF8ByteArray("\n");
+                var cLineFeed = ConvertStringtoUTF8ByteArray(DeviceControlCommand.EndCMDSymbol);
 
-                var nowTime = DeviceWrite(CombineByteArray(
-                        ConvertStringtoUTF8ByteArray("A"), ConvertStringtoUTF8ByteArray("P"),
+                var writtenLength = DeviceWrite(CombineByteArray(
+                        ConvertStringtoUTF8ByteArray("A"), ConvertStringtoUTF8ByteArray(DeviceControlCommand.SelectPresetPatternCMD),
                         ConvertStringtoUTF8ByteArray("1"), cLineFeed));
 
                 SendCommandDelayTime();
 
-                if (nowTime <= 0)
+                if (writtenLength <= 0)
                 {
                     throw new ArgumentException("[Error] write data to device.");
                 }
@@ -787,7 +787,7 @@ namespace SerialDeviceAccessLibrary
             var patternIndexByte = ledPattern.PatternIndex;
             var bytesPattern = ConvertStringtoUTF8ByteArray(patternIndexByte.ToString());
 
-            var cLF = ConvertStringtoUTF8ByteArray("\n");
+            var cLF = ConvertStringtoUTF8ByteArray(DeviceControlCommand.EndCMDSymbol);
 
             //Deal the pattern eight situation
             if (ledPattern.PatternIndex == 8)
@@ -806,8 +806,8 @@ namespace SerialDeviceAccessLibrary
                 //Create one pattern message for this channel
                 if (ledPattern.PatternIndex != nowLedPattern.PatternIndex)
                 {
-                    var b2 = ConvertStringtoUTF8ByteArray("P");
-                    var byteArrayMessage = CombineByteArray(bytesChannel, b2, bytesPattern, cLF);
+                    var byteArrayMessage = CombineByteArray(bytesChannel,
+                        ConvertStringtoUTF8ByteArray(DeviceControlCommand.SelectPresetPatternCMD), bytesPattern, cLF);
                     messageList.Add(byteArrayMessage);
                 }
 
@@ -819,7 +819,7 @@ namespace SerialDeviceAccessLibrary
 
                     //Write the V: for max brightness setting
                     var byteArrayMessage = CombineByteArray(bytesEachChannel,
-                        ConvertStringtoUTF8ByteArray("V:"),
+                        ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetMaxBrightCMD),
                         ConvertStringtoUTF8ByteArray(ledPattern.MaxBrightness.ToString()), cLF);
 
 
@@ -840,18 +840,18 @@ namespace SerialDeviceAccessLibrary
 
             byte[] byteArrayMessageByte;
 
-            var channelList = ledPattern.Palette.Count;
+            var paletteCount = ledPattern.Palette.Count;
 
             if (ledPattern.PatternIndex != nowLedPattern.PatternIndex)
             {
-                var p = ConvertStringtoUTF8ByteArray("P");
-                byteArrayMessageByte = CombineByteArray(bytesChannel, p, bytesPattern, cLF);
+                byteArrayMessageByte = CombineByteArray(bytesChannel,
+                    ConvertStringtoUTF8ByteArray(DeviceControlCommand.SelectPresetPatternCMD), bytesPattern, cLF);
                 messageList.Add(byteArrayMessageByte);
             }
 
             // The palette size selects the command set. A single-colour palette maps channels A–D
             // to C1–C4, and a three-colour palette shares C5–C7 across all channels.
-            if (channelList == _ledPatternType.LedPatternTypeOnePaletteNums)
+            if (paletteCount == _ledPatternType.LedPatternTypeOnePaletteNums)
             {
                 if (ledPattern.Channel == 'A')
                 {
@@ -860,7 +860,7 @@ namespace SerialDeviceAccessLibrary
                         _paletteStatus[0] = ledPattern.Palette[0];
 
                         //Write the C1 command
-                        byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray("C1:"),
+                        byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetPaletteOneCMD),
                             ConvertStringtoUTF8ByteArray(ledPattern.Palette[0].ToString()), cLF);
                         messageList.Add(byteArrayMessageByte);
                     }
@@ -872,7 +872,7 @@ namespace SerialDeviceAccessLibrary
                         _paletteStatus[1] = ledPattern.Palette[0];
 
                         //Write the C2 command
-                        byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray("C2:"),
+                        byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetPaletteTwoCMD),
                             ConvertStringtoUTF8ByteArray(ledPattern.Palette[0].ToString()), cLF);
                         messageList.Add(byteArrayMessageByte);
                     }
@@ -884,7 +884,7 @@ namespace SerialDeviceAccessLibrary
                         _paletteStatus[2] = ledPattern.Palette[0];
 
                         //Write the C3 command
-                        byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray("C3:"),
+                        byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetPaletteThreeCMD),
                             ConvertStringtoUTF8ByteArray(ledPattern.Palette[0].ToString()), cLF);
                         messageList.Add(byteArrayMessageByte);
                     }
@@ -896,20 +896,20 @@ namespace SerialDeviceAccessLibrary
                         _paletteStatus[3] = ledPattern.Palette[0];
 
                         //Write the C4 command
-                        byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray("C4:"),
+                        byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetPaletteFourCMD),
                             ConvertStringtoUTF8ByteArray(ledPattern.Palette[0].ToString()), cLF);
                         messageList.Add(byteArrayMessageByte);
                     }
                 }
             }
-            else if (channelList == _ledPatternType.LedPatternTypeTwoPaletteNums)
+            else if (paletteCount == _ledPatternType.LedPatternTypeTwoPaletteNums)
             {
                 if (ledPattern.Palette[0] != _paletteStatus[4])
                 {
                     _paletteStatus[4] = ledPattern.Palette[0];
 
                     //Write the C5 command
-                    byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray("C5:"),
+                    byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetPaletteFiveCMD),
                         ConvertStringtoUTF8ByteArray(ledPattern.Palette[0].ToString()), cLF);
                     messageList.Add(byteArrayMessageByte);
                 }
@@ -919,7 +919,7 @@ namespace SerialDeviceAccessLibrary
                     _paletteStatus[5] = ledPattern.Palette[1];
 
                     //Write the C6 command
-                    byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray("C6:"),
+                    byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetPaletteSixCMD),
                         ConvertStringtoUTF8ByteArray(ledPattern.Palette[1].ToString()), cLF);
                     messageList.Add(byteArrayMessageByte);
                 }
@@ -929,7 +929,7 @@ namespace SerialDeviceAccessLibrary
                     _paletteStatus[6] = ledPattern.Palette[2];
 
                     //Write the C7 command
-                    byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray("C7:"),
+                    byteArrayMessageByte = CombineByteArray(ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetPaletteSevenCMD),
                         ConvertStringtoUTF8ByteArray(ledPattern.Palette[2].ToString()), cLF);
                     messageList.Add(byteArrayMessageByte);
                 }
@@ -940,7 +940,7 @@ namespace SerialDeviceAccessLibrary
             if (ledPattern.MaxBrightness != LedPatternDefaultValueSettings.ParametersDefaultValue &&
                 ledPattern.MaxBrightness != nowLedPattern.MaxBrightness)
             {
-                var byteArrayMessage = CombineByteArray(bytesChannel, ConvertStringtoUTF8ByteArray("V:"),
+                var byteArrayMessage = CombineByteArray(bytesChannel, ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetMaxBrightCMD),
                     ConvertStringtoUTF8ByteArray(ledPattern.MaxBrightness.ToString()), cLF);
                 messageList.Add(byteArrayMessage);
             }
@@ -948,7 +948,7 @@ namespace SerialDeviceAccessLibrary
             if (ledPattern.RainBow != LedPatternDefaultValueSettings.ParametersDefaultValue &&
                 ledPattern.RainBow != nowLedPattern.RainBow)
             {
-                var byteArrayMessage = CombineByteArray(bytesChannel, ConvertStringtoUTF8ByteArray("R:"),
+                var byteArrayMessage = CombineByteArray(bytesChannel, ConvertStringtoUTF8ByteArray(DeviceControlCommand.SetRainBowCMD),
                     ConvertStringtoUTF8ByteArray(ledPattern.RainBow.ToString()), cLF);
                 messageList.Add(byteArrayMessage);
             }
@@ -956,7 +956,7 @@ namespace SerialDeviceAccessLibrary
             if (ledPattern.Speed != LedPatternDefaultValueSettings.ParametersDefaultValue &&
                 ledPattern.Speed != nowLedPattern.Speed)
             {
-                var byteArrayMessage = CombineByteArray(bytesChannel, ConvertStringtoUTF8ByteArray("D:"),
+                var byteArrayMessage = CombineByteArray(bytesChannel, ConvertStringtoUTF8ByteArray(DeviceControlCommand.ModifiesPatternSpeedCMD),
                     ConvertStringtoUTF8ByteArray(ledPattern.Speed.ToString()), cLF);
                 messageList.Add(byteArrayMessage);
             }
@@ -1022,17 +1022,17 @@ namespace SerialDeviceAccessLibrary
         /// <summary>
         /// Translate user's raw data to custmized LedStatus object.
         /// </summary>
-        /// <param name="messageList">the return string list, LF (0x0a) separated</param>
+        /// <param name="messageBytes">the return string list, LF (0x0a) separated</param>
         /// <param name="receiveMessageLength">the return string list length</param>
         /// <returns>Custmized LED LedStatus object</returns>
-        private static LedStatus TranslateMsgToLedPattern(byte[] messageList, uint receiveMessageLength)
+        private static LedStatus TranslateMsgToLedPattern(byte[] messageBytes, uint receiveMessageLength)
         {
             LedStatus status = new LedStatus();
             var ledPatternList = new List<LedPattern>();
 
             // Splits on both commas and LF, so records joined by newlines become one flat field
             // list.
-            string[] strArrayMessage = ConvertUTF8ByteArrayToString(messageList).Split(',', (char)0x0a); //0x0a 轉換成 "/n"
+            string[] strArrayMessage = ConvertUTF8ByteArrayToString(messageBytes).Split(',', (char)0x0a); //0x0a 轉換成 "/n"
 
 
             //new fiexed argument
@@ -1050,7 +1050,7 @@ namespace SerialDeviceAccessLibrary
 
 
             LedPattern newLedPattern;
-            var r = new string[receiveMessageLength];
+            var replyFields = new string[receiveMessageLength];
 
 
 
@@ -1086,21 +1086,21 @@ namespace SerialDeviceAccessLibrary
               // Copies the last 25 fields, so leading fields from an earlier, partly overwritten
               // reply are dropped. For example, with 49 fields the index is 24, and fields 24 to
               // 48 are read.
-              r[i] = strArrayMessage[index + i];
+              replyFields[i] = strArrayMessage[index + i];
               
             }
 
 
-            // Field layout of one reply: 0–3 are the patterns for A–D, 4–10 are palette C1–C7,
-            // 11–14 are brightness, 15–18 are rainbow, 19–22 are speed, and 23 is the button. The
-            // code depends on this order.
-            var c1 = Convert.ToByte(r[4]);
-            var c2 = Convert.ToByte(r[5]);
-            var c3 = Convert.ToByte(r[6]);
-            var c4 = Convert.ToByte(r[7]);
-            var c5 = Convert.ToByte(r[8]);
-            var c6 = Convert.ToByte(r[9]);
-            var c7 = Convert.ToByte(r[10]);
+            // Field layout of one reply (ReceiveMessageOffsetSettings): 0–3 are the patterns for
+            // A–D, 4–10 are palette C1–C7, 11–14 are brightness, 15–18 are speed, 19–22 are
+            // rainbow, and 23 is the button. The code depends on this order.
+            var c1 = Convert.ToByte(replyFields[ReceiveMessageOffsetSettings.C1PaletteOffset]);
+            var c2 = Convert.ToByte(replyFields[ReceiveMessageOffsetSettings.C2PaletteOffset]);
+            var c3 = Convert.ToByte(replyFields[ReceiveMessageOffsetSettings.C3PaletteOffset]);
+            var c4 = Convert.ToByte(replyFields[ReceiveMessageOffsetSettings.C4PaletteOffset]);
+            var c5 = Convert.ToByte(replyFields[ReceiveMessageOffsetSettings.C5PaletteOffset]);
+            var c6 = Convert.ToByte(replyFields[ReceiveMessageOffsetSettings.C6PaletteOffset]);
+            var c7 = Convert.ToByte(replyFields[ReceiveMessageOffsetSettings.C7PaletteOffset]);
 
             // The cached palette is overwritten with the device's values, so later sends compare
             // against what the box reports and skip unchanged C commands.
@@ -1115,13 +1115,13 @@ namespace SerialDeviceAccessLibrary
             uint nowIndex = 0x00;
             foreach (var channel in _ledChannelType)
             {
-                byte pattern = Convert.ToByte(r[nowIndex]);
-                byte brightness = Convert.ToByte(r[nowIndex + 11]);
-                byte rainbow = Convert.ToByte(r[nowIndex + 15]);
-                byte speed = Convert.ToByte(r[nowIndex + 19]);
-                // Reads field 4–7 for A–D, so each channel's sinWave value is the same as its
-                // C1–C4 palette entry.
-                byte sinWave = Convert.ToByte(r[nowIndex + 4]);
+                byte pattern = Convert.ToByte(replyFields[nowIndex + ReceiveMessageOffsetSettings.ChannelPatternIndexOffset]);
+                byte brightness = Convert.ToByte(replyFields[nowIndex + ReceiveMessageOffsetSettings.MaxBrightnessOffset]);
+                byte speed = Convert.ToByte(replyFields[nowIndex + ReceiveMessageOffsetSettings.PatternSpeedOffset]);
+                byte rainbow = Convert.ToByte(replyFields[nowIndex + ReceiveMessageOffsetSettings.RainBowOffset]);
+                // Reads field 4–7 for A–D, so each channel's palette value is its C1–C4 palette
+                // entry.
+                byte channelPalette = Convert.ToByte(replyFields[nowIndex + ReceiveMessageOffsetSettings.C1PaletteOffset]);
 
                 
 
@@ -1137,13 +1137,13 @@ namespace SerialDeviceAccessLibrary
                          pattern <= _ledPatternType.LedPatternTypeOneMaxIndex)
                 {
                     newLedPattern = new LedPattern(Convert.ToByte(channel),
-                        pattern, sinWave, brightness, speed, rainbow);
+                        pattern, channelPalette, brightness, rainbow, speed);
                 }
                 else if (pattern > _ledPatternType.LedPatternTypeOneMaxIndex
                          && pattern <= _ledPatternType.LedPatternTypeTwoMaxIndex)
                 {
                     newLedPattern = new LedPattern(Convert.ToByte(channel),
-                        pattern, c5, c6, c7, brightness, rainbow);
+                        pattern, c5, c6, c7, brightness, speed);
                 }
                 else if (pattern > _ledPatternType.LedPatternTypeTwoMaxIndex
                          && pattern < _ledPatternType.LedPatternTypeThreeMaxIndex)
@@ -1154,7 +1154,7 @@ namespace SerialDeviceAccessLibrary
                 else
                 {
                     newLedPattern = new LedPattern(Convert.ToByte(channel), pattern
-                        , c1, brightness, speed);
+                        , c1, brightness, rainbow);
                 }
 
 
@@ -1189,11 +1189,11 @@ namespace SerialDeviceAccessLibrary
             #region Track btnStatus
             // The last field may still carry the trailing CR when the reply ends in CRLF, so both
             // forms are accepted.
-            if (r[23] == "1\r" || r[23] == "1")
+            if (replyFields[DataReaderObjectSettings.ReceivedBtnIndex] == "1\r" || replyFields[DataReaderObjectSettings.ReceivedBtnIndex] == "1")
             {
                 status.ButtonStatus = BntStatus.On;
             }
-            else if (r[23] == "0\r" || r[23] == "0")
+            else if (replyFields[DataReaderObjectSettings.ReceivedBtnIndex] == "0\r" || replyFields[DataReaderObjectSettings.ReceivedBtnIndex] == "0")
             {
                 status.ButtonStatus = BntStatus.Off;
             }
