@@ -213,7 +213,7 @@ namespace SystemMonitorLibrary.Hardware.GPU
         {
             Dictionary<string, string> gpuList = new Dictionary<string, string>();
 
-            foreach (OpenHardwareMonitor.Hardware.IHardware item in
+            foreach (IHardware item in
                 from hardware in _computer.Hardware
                 where hardware.HardwareType == HardwareType.GpuNvidia || hardware.HardwareType == HardwareType.GpuAti
                 select hardware)

@@ -30,20 +30,20 @@ namespace SystemMonitorLibrary.Hardware.Memory
 
                 foreach (var sensor in hardware.Sensors)
                 {
-                    if (sensor.SensorType == SensorType.Load && sensor.Name == "Memory")
+                    if (sensor.SensorType == SensorType.Load && sensor.Name == MemoryConst.MEMORY_NAME)
                     {
-                        Helper.DictionaryCheckAssign(ref objMemoryData, "Usage", Math.Round((double)sensor.Value, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        Helper.DictionaryCheckAssign(ref objMemoryData, MemoryConst.USAGE_KEY, Math.Round((double)sensor.Value, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
-                    else if (sensor.SensorType == SensorType.Data && sensor.Name == "Available Memory")
+                    else if (sensor.SensorType == SensorType.Data && sensor.Name == MemoryConst.MEMORY_AVAILABLE)
                     {
                         // Kept outside the dictionary so the total can be computed after the loop.
                         availableMemory = Math.Round((double)sensor.Value, 2);
-                        Helper.DictionaryCheckAssign(ref objMemoryData, "AvailableMemory", availableMemory.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        Helper.DictionaryCheckAssign(ref objMemoryData, MemoryConst.AVAILABLE_MEMORY_KEY, availableMemory.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
-                    else if (sensor.SensorType == SensorType.Data && sensor.Name == "Used Memory")
+                    else if (sensor.SensorType == SensorType.Data && sensor.Name == MemoryConst.MEMORY_USED)
                     {
                         usedMemory = Math.Round((double)sensor.Value, 2);
-                        Helper.DictionaryCheckAssign(ref objMemoryData, "UsedMemory", usedMemory.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        Helper.DictionaryCheckAssign(ref objMemoryData, MemoryConst.USED_MEMORY_KEY, usedMemory.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -51,7 +51,7 @@ namespace SystemMonitorLibrary.Hardware.Memory
             // TotalMemory is available plus used: 5.25 + 10.75 gives "16". With no RAM sensors it
             // is "0" while the other keys are absent.
             var totalMemory = Math.Round(availableMemory + usedMemory, 2);
-            Helper.DictionaryCheckAssign(ref objMemoryData, "TotalMemory", totalMemory.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Helper.DictionaryCheckAssign(ref objMemoryData, MemoryConst.TOTAL_MEMORY_KEY, totalMemory.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return objMemoryData;
         }
     }

@@ -23,13 +23,13 @@ namespace SystemMonitorLibrary.Hardware.Processor
         {
             var objProcessorData = new Dictionary<string, string>();
 
-            using (var objMos = new ManagementObjectSearcher("SELECT * FROM Win32_Processor"))
+            using (var objMos = new ManagementObjectSearcher(ProcessorConst.PROCESSORY_QUERY))
             using (var instances = objMos.Get())
             {
                 foreach (ManagementObject objMo in instances.OfType<ManagementObject>())
                 {
                     // With several processors, the last name wins.
-                    Helper.DictionaryCheckAssign(ref objProcessorData, "Name", (string)objMo["Name"]);
+                    Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.NAME_KEY, (string)objMo[ProcessorConst.NAME_KEY]);
                     objMo.Dispose();
                 }
             }
@@ -45,18 +45,18 @@ namespace SystemMonitorLibrary.Hardware.Processor
 
                 foreach (ISensor sensor in hardware.Sensors)
                 {
-                    if (sensor.SensorType == SensorType.Load && sensor.Name == "CPU Total")
+                    if (sensor.SensorType == SensorType.Load && sensor.Name == ProcessorConst.CPU_TOTAL)
                     {
                         // Value is float?; a sensor with no value throws on the cast, and the
                         // client catches it.
-                        Helper.DictionaryCheckAssign(ref objProcessorData, "CurrentUsage", Math.Round((double)sensor.Value, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.CURRENT_USAGE_KEY, Math.Round((double)sensor.Value, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
-                    else if ((sensor.SensorType == SensorType.Clock && sensor.Name.Contains("CPU Core")))
+                    else if ((sensor.SensorType == SensorType.Clock && sensor.Name.Contains(ProcessorConst.CPU_CORE)))
                     {
                         coreClockSpeeds.Add(sensor.Value);
                         coreClockMaximum.Add(sensor.Max);
                     }
-                    else if (sensor.SensorType == SensorType.Temperature && sensor.Name.Contains("CPU Core"))
+                    else if (sensor.SensorType == SensorType.Temperature && sensor.Name.Contains(ProcessorConst.CPU_CORE))
                     {
                         coreTemprature.Add(sensor.Value);
                     }
@@ -65,39 +65,39 @@ namespace SystemMonitorLibrary.Hardware.Processor
                 // string keeps the key present when no core sensors exist.
                 if (coreClockSpeeds.Count > 0)
                 {
-                    Helper.DictionaryCheckAssign(ref objProcessorData, "CurrentClockSpeed", Math.Round((double)coreClockSpeeds.Average(), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.CURRENT_CLOCK_SPEED_KEY, Math.Round((double)coreClockSpeeds.Average(), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    Helper.DictionaryCheckAssign(ref objProcessorData, "CurrentClockSpeed", string.Empty);
+                    Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.CURRENT_CLOCK_SPEED_KEY, string.Empty);
                 }
                 if (coreClockMaximum.Count > 0)
                 {
-                    Helper.DictionaryCheckAssign(ref objProcessorData, "MaxClockSpeed", Math.Round((double)coreClockMaximum.Average(), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.MAX_CLOCK_SPEED_KEY, Math.Round((double)coreClockMaximum.Average(), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    Helper.DictionaryCheckAssign(ref objProcessorData, "MaxClockSpeed", string.Empty);
+                    Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.MAX_CLOCK_SPEED_KEY, string.Empty);
                 }
                 if (coreTemprature.Count > 0)
                 {
-                    Helper.DictionaryCheckAssign(ref objProcessorData, "CurrentTemperature", Math.Round((double)coreTemprature.Average(), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.CURRENT_TEMPERATURE_KEY, Math.Round((double)coreTemprature.Average(), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else if (FanControl.CurrentEcVersion == ECVersion.NSS || FanControl.CurrentEcVersion == ECVersion.NF)
                 {
-                    int _processorTemp = FanControl.GetCPUTemprature();
+                    int processorTemperature = FanControl.GetCPUTemprature();
                     if (ReadWriteControl.isDataFound)
                     {
-                        Helper.DictionaryCheckAssign(ref objProcessorData, "CurrentTemperature", _processorTemp.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.CURRENT_TEMPERATURE_KEY, processorTemperature.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else
                     {
-                        Helper.DictionaryCheckAssign(ref objProcessorData, "CurrentTemperature", string.Empty);
+                        Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.CURRENT_TEMPERATURE_KEY, string.Empty);
                     }
                 }
                 else
                 {
-                    Helper.DictionaryCheckAssign(ref objProcessorData, "CurrentTemperature", string.Empty);
+                    Helper.DictionaryCheckAssign(ref objProcessorData, ProcessorConst.CURRENT_TEMPERATURE_KEY, string.Empty);
                 }
 
             }

@@ -44,20 +44,20 @@ namespace SystemMonitorLibrary.Hardware.Storage
             using (var searcher = new ManagementObjectSearcher(StorageConst.LOGICAL_DISK_QUERY))
             using (var instances = searcher.Get())
             {
-                foreach (var query in instances.OfType<ManagementObject>())
+                foreach (var logicalDisk in instances.OfType<ManagementObject>())
                 {
                     // WMI boxes DriveType as uint and FreeSpace/Size as ulong. Unboxing to any
                     // other type throws InvalidCastException.
-                    if ((uint)query[StorageConst.LOGICAL_DISK_KEY_TYPE] == StorageConst.LOCAL_FIXED_DISK_VALUE)
+                    if ((uint)logicalDisk[StorageConst.LOGICAL_DISK_KEY_TYPE] == StorageConst.LOCAL_FIXED_DISK_VALUE)
                     {
-                        var freeSpace = (ulong)query[StorageConst.LOGICAL_DISK_KEY_FREE_SPACE];
-                        var sizeOnDisk = (ulong)query[StorageConst.LOGICAL_DISK_KEY_SIZE];
+                        var freeSpace = (ulong)logicalDisk[StorageConst.LOGICAL_DISK_KEY_FREE_SPACE];
+                        var sizeOnDisk = (ulong)logicalDisk[StorageConst.LOGICAL_DISK_KEY_SIZE];
                         // Usage is the percent used: 50 GiB free of 200 GiB gives 100 - 25 = 75.
                         var storageData = new Dictionary<string, string>
                         {
-                            { StorageConst.NAME_KEY, query[StorageConst.LOGICAL_DISK_KEY_NAME].ToString() + " " + query[StorageConst.LOGICAL_DISK_KEY_VOLUME_NAME].ToString() },
-                            { StorageConst.LOGICAL_DISK_NAME_KEY, query[StorageConst.LOGICAL_DISK_KEY_NAME].ToString() },
-                            { StorageConst.LOGICAL_DISK_VOLUME_NAME_KEY, query[StorageConst.LOGICAL_DISK_KEY_VOLUME_NAME].ToString() },
+                            { StorageConst.NAME_KEY, logicalDisk[StorageConst.LOGICAL_DISK_KEY_NAME].ToString() + " " + logicalDisk[StorageConst.LOGICAL_DISK_KEY_VOLUME_NAME].ToString() },
+                            { StorageConst.LOGICAL_DISK_NAME_KEY, logicalDisk[StorageConst.LOGICAL_DISK_KEY_NAME].ToString() },
+                            { StorageConst.LOGICAL_DISK_VOLUME_NAME_KEY, logicalDisk[StorageConst.LOGICAL_DISK_KEY_VOLUME_NAME].ToString() },
                             { StorageConst.FREE_SPACE_KEY, Math.Round(freeSpace / StorageConst.BYTES_TO_GIBIBYTE, 2).ToString(System.Globalization.CultureInfo.InvariantCulture) },
                             { StorageConst.TOTAL_SIZE_KEY, Math.Round(sizeOnDisk / StorageConst.BYTES_TO_GIBIBYTE, 2).ToString(System.Globalization.CultureInfo.InvariantCulture) },
                             { StorageConst.USAGE_KEY, Math.Round(100 - (freeSpace / StorageConst.BYTES_TO_GIBIBYTE) / (sizeOnDisk / StorageConst.BYTES_TO_GIBIBYTE) * 100, 2).ToString(System.Globalization.CultureInfo.InvariantCulture) }
@@ -70,9 +70,9 @@ namespace SystemMonitorLibrary.Hardware.Storage
             using (var searcher = new ManagementObjectSearcher(StorageConst.PHYSICAL_DISK_QUERY_SCOPE, StorageConst.PHYSICAL_DISK_QUERY))
             using (var instances = searcher.Get())
             {
-                foreach (var obj in instances.OfType<ManagementObject>())
+                foreach (var physicalDisk in instances.OfType<ManagementObject>())
                 {
-                    if ((ushort)obj[StorageConst.PHYSICAL_DISK_KEY_BUS_TYPE] != (ushort)StorageInterfaceEnums.BusType.USB)
+                    if ((ushort)physicalDisk[StorageConst.PHYSICAL_DISK_KEY_BUS_TYPE] != (ushort)StorageInterfaceEnums.BusType.USB)
                     {
                         // Physical disks are not matched to particular logical drives. Every
                         // listed drive takes the first non-USB physical disk whose media and bus
@@ -83,8 +83,8 @@ namespace SystemMonitorLibrary.Hardware.Storage
                             // Enum.GetName returns null for a value not defined in the enum, so an
                             // unknown type leaves InterfaceType unset. The stored form is
                             // "MediaType-BusType".
-                            string strMediaType = Enum.GetName(typeof(StorageInterfaceEnums.MediaType), obj[StorageConst.PHYSICAL_DISK_KEY_MEDIA_TYPE]);
-                            string strBusType = Enum.GetName(typeof(StorageInterfaceEnums.BusType), obj[StorageConst.PHYSICAL_DISK_KEY_BUS_TYPE]);
+                            string strMediaType = Enum.GetName(typeof(StorageInterfaceEnums.MediaType), physicalDisk[StorageConst.PHYSICAL_DISK_KEY_MEDIA_TYPE]);
+                            string strBusType = Enum.GetName(typeof(StorageInterfaceEnums.BusType), physicalDisk[StorageConst.PHYSICAL_DISK_KEY_BUS_TYPE]);
                             if (!string.IsNullOrEmpty(strMediaType) && !string.IsNullOrEmpty(strBusType) && !drive.ContainsKey(StorageConst.INTERFACE_TYPE_KEY))
                             {
                                 drive.Add(StorageConst.INTERFACE_TYPE_KEY, strMediaType + "-" + strBusType);

@@ -12,21 +12,21 @@ namespace SystemMonitorLibrary.Hardware.SystemInformation
 
             // Every property is read through ToString, so a null property throws
             // NullReferenceException. The client then logs it and returns the previous result.
-            using (var objMos = new ManagementObjectSearcher("root\\WMI", "SELECT * FROM MS_SystemInformation"))
+            using (var objMos = new ManagementObjectSearcher(SystemInfoConst.WMI_ROOT, SystemInfoConst.SYSTEM_INFORMATION_QUERY))
             using (var instances = objMos.Get())
             {
                 // With several instances the last one's values win. With none, the dictionary is
                 // returned empty.
                 foreach (ManagementObject objMo in instances.OfType<ManagementObject>())
                 {
-                    Helper.DictionaryCheckAssign(ref objSystemInformationData, "Manufacturer", objMo["SystemManufacturer"].ToString());
-                    Helper.DictionaryCheckAssign(ref objSystemInformationData, "ProductName", objMo["SystemProductName"].ToString());
-                    Helper.DictionaryCheckAssign(ref objSystemInformationData, "BiosVersion", objMo["BIOSVersion"].ToString());
+                    Helper.DictionaryCheckAssign(ref objSystemInformationData, SystemInfoConst.MANUFACTURER_KEY, objMo[SystemInfoConst.MANUFACTURER_WMI_KEY].ToString());
+                    Helper.DictionaryCheckAssign(ref objSystemInformationData, SystemInfoConst.PRODUCT_NAME_KEY, objMo[SystemInfoConst.PRODUCT_NAME_WMI_KEY].ToString());
+                    Helper.DictionaryCheckAssign(ref objSystemInformationData, SystemInfoConst.BIOS_VERSION_KEY, objMo[SystemInfoConst.BIOS_VERSION_WMI_KEY].ToString());
                     // The firmware version is "major.minor", so 1 and 7 give "1.7".
-                    Helper.DictionaryCheckAssign(ref objSystemInformationData, "ECFirmwareVersion", objMo["ECFirmwareMajorRelease"].ToString() + "." + objMo["ECFirmwareMinorRelease"].ToString());
-                    Helper.DictionaryCheckAssign(ref objSystemInformationData, "SystemSKU", objMo["SystemSKU"].ToString());
-                    Helper.DictionaryCheckAssign(ref objSystemInformationData, "SystemVersion", objMo["SystemVersion"].ToString());
-                    Helper.DictionaryCheckAssign(ref objSystemInformationData, "BaseBoardVersion", objMo["BaseBoardVersion"].ToString());
+                    Helper.DictionaryCheckAssign(ref objSystemInformationData, SystemInfoConst.EC_FIRMWARE_VERSION_KEY, objMo[SystemInfoConst.EC_FIRMWARE_VERSION_MAJOR_WMI_KEY].ToString() + "." + objMo[SystemInfoConst.EC_FIRMWARE_VERSION_MINOR_WMI_KEY].ToString());
+                    Helper.DictionaryCheckAssign(ref objSystemInformationData, SystemInfoConst.SYSTEM_SKU_KEY, objMo["SystemSKU"].ToString());
+                    Helper.DictionaryCheckAssign(ref objSystemInformationData, SystemInfoConst.SYSTEM_VERSION_KEY, objMo["SystemVersion"].ToString());
+                    Helper.DictionaryCheckAssign(ref objSystemInformationData, SystemInfoConst.BASEBOARDVERSION_KEY, objMo["BaseBoardVersion"].ToString());
                 }
             }
 

@@ -111,7 +111,7 @@ namespace SystemMonitorLibrary.Client
                 // values give 2000 ms.
                 _timerInterval = (timerInterval > 0) ? (int)TimeSpan.FromSeconds(timerInterval).TotalMilliseconds : DEFAULT_MONITOR_UPDATE_INTERVAL;
             });
-            _setup.ContinueWith(async (Task) =>
+            _setup.ContinueWith(async (setup) =>
             {
                 // One warm-up read after setup. Its result is not passed to any callback.
                 return await GetDataAsync().ConfigureAwait(false);
@@ -238,9 +238,9 @@ namespace SystemMonitorLibrary.Client
                     // The snapshot gets its own list, so a later reassignment of
                     // _storageInformation does not change it. The dictionaries inside are shared.
                     Data.StorageInformation = new List<Dictionary<string, string>>();
-                    foreach(Dictionary<string, string> Storage in storageInformationTask.Result)
+                    foreach(Dictionary<string, string> storage in storageInformationTask.Result)
                     {
-                        Data.StorageInformation.Add(Storage);
+                        Data.StorageInformation.Add(storage);
                     }
                 }
                 // Removing t guarantees each task is handled once and the loop ends after seven
