@@ -34,12 +34,12 @@ namespace NssAlexaStateHandler
 
     public async Task OnStateChangedAsync(AlexaState newState)
     {
-      var logTask = _stateManagerCreation.ContinueWith(created => _stateManager.SetAlexaState(newState), TaskScheduler.Default);
+      var sendStateTask = _stateManagerCreation.ContinueWith(created => _stateManager.SetAlexaState(newState), TaskScheduler.Default);
 
       // Send failures are swallowed; they never reach the host.
       try
       {
-        await logTask.ConfigureAwait(false);
+        await sendStateTask.ConfigureAwait(false);
       }
       catch
       {

@@ -37,20 +37,21 @@ namespace NucSoftwareStudioService.Arduino
 
             foreach (var channel in _ledChannelType)
             {
-                var led = new LedPattern(Convert.ToByte(channel), 1, 0, 5, 1, 1);
+                var led = new LedPattern(Convert.ToByte(channel), DataWriterObjectSettings.ChannelDefaultPatternIndex, 0,
+                    DataWriterObjectSettings.ChannelDefaultBrightness, DataWriterObjectSettings.ChannelDefaultRainBow, DataWriterObjectSettings.ChannelDefaultSpeed);
                 _currentPatterns.Add(led);
                 _LEDStatus.Add(Convert.ToByte(channel), led);
             }
 
             // Seven-entry palette kept at construction; none of the methods below read or change
             // it.
-            _paletteStatus.Add(0);
-            _paletteStatus.Add(0);
-            _paletteStatus.Add(0);
-            _paletteStatus.Add(0);
-            _paletteStatus.Add(96);
-            _paletteStatus.Add(160);
-            _paletteStatus.Add(0);
+            _paletteStatus.Add(DataWriterObjectSettings.C1DefaultValue);
+            _paletteStatus.Add(DataWriterObjectSettings.C2DefaultValue);
+            _paletteStatus.Add(DataWriterObjectSettings.C3DefaultValue);
+            _paletteStatus.Add(DataWriterObjectSettings.C4DefaultValue);
+            _paletteStatus.Add(DataWriterObjectSettings.C5DefaultValue);
+            _paletteStatus.Add(DataWriterObjectSettings.C6DefaultValue);
+            _paletteStatus.Add(DataWriterObjectSettings.C7DefaultValue);
             _isPattern8 = false;
             _isPattern9 = false;
         }
@@ -218,10 +219,10 @@ namespace NucSoftwareStudioService.Arduino
                 {
                     // Finds a channel already on a three-colour pattern; when none exists the palette
                     // sent in is used unchanged. Another three-colour pattern takes its palette.
-                    var tempPattern = _currentPatterns.Find(x => ThreeColorPattern(x.PatternIndex));
-                    if (tempPattern != null)
+                    var threeColorChannel = _currentPatterns.Find(x => ThreeColorPattern(x.PatternIndex));
+                    if (threeColorChannel != null)
                     {
-                        if (ledPattern.PatternIndex != tempPattern.PatternIndex)
+                        if (ledPattern.PatternIndex != threeColorChannel.PatternIndex)
                         {
                             var threeColorPalette = CurrentThreeColorPalette();
                             if (threeColorPalette != null)

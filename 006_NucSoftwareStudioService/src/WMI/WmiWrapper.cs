@@ -45,11 +45,11 @@ namespace NucSoftwareStudioService.WMI
 
                 if (inParams.Properties[WMI_METHOD_COMMAND_NAME].Type.Equals(CimType.UInt32))
                 {
-                    inParams[WMI_METHOD_COMMAND_NAME] = (UInt32)BitConverter.ToUInt32(Parameters, 0);
+                    inParams[WMI_METHOD_COMMAND_NAME] = BitConverter.ToUInt32(Parameters, 0);
                 }
                 else if (inParams.Properties[WMI_METHOD_COMMAND_NAME].Type.Equals(CimType.UInt64))
                 {
-                    inParams[WMI_METHOD_COMMAND_NAME] = (UInt64)BitConverter.ToUInt64(Parameters, 0);
+                    inParams[WMI_METHOD_COMMAND_NAME] = BitConverter.ToUInt64(Parameters, 0);
                 }
 
                 using (var instances = mc.GetInstances())

@@ -77,11 +77,7 @@ namespace NucSoftwareStudioService.WMI
                 {
                     using (instance)
                     using (ManagementBaseObject methodOutput = instance.InvokeMethod(CommandName, inParams, null))
-                    {
-                        byte[] results = ParseResults(methodOutput);
-
-                        return results;
-                    }
+                        return ParseResults(methodOutput);
                 }
             }
             catch (Exception e)

@@ -48,7 +48,7 @@ namespace NucSoftwareStudioService.FeatureSupport.Wmi
             List<FeatureInterfaceType> interfaces = BitsToInterfacesConverter(new BitArray(new byte[] { Interfaces }));
             // High nibble is the priority level, low nibble the index; 0x25 gives level 2, index
             // 5.
-            int priorityLevel = (int)DisplayPriority >> 4;
+            int priorityLevel = DisplayPriority >> 4;
             int index = DisplayPriority & 0x0F;
 
             return new Feature(type, interfaces, priorityLevel, index);
@@ -142,13 +142,12 @@ namespace NucSoftwareStudioService.FeatureSupport.Wmi
 
         private static byte[] QueryPlatformCapability(NssServiceLogger logger = null)
         {
-            byte FUNCTIION_CHASSIS = 1;
-            byte[] inBuffer = { FUNCTIION_CHASSIS, 0, 0, 0 };
+            byte[] inBuffer = { WmiWrapper.FEATURE_CAPABILITY_QUERY, 0, 0, 0 };
 
-            byte[] result = WmiWrapper.WmiCall("PlatformCapabilityReport", inBuffer, logger);
+            byte[] result = WmiWrapper.WmiCall(WmiWrapper.PLATFORM_CAPABILITY_REPORT_NAME, inBuffer, logger);
             // First byte 0 is taken as success; the 48 capability bytes start at offset 3, so at
             // least 51 bytes are needed.
-            if (result != null && result.Length >= 51 && result[0] == 0)
+            if (result != null && result.Length >= WmiWrapper.PLATFORM_CAPABILITY_RESULTS_LENGTH && result[0] == WmiWrapper.NO_ERROR)
             {
                 byte[] capabilities = new byte[48];
                 Array.Copy(result, 3, capabilities, 0, 48);

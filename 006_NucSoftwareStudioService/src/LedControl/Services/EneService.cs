@@ -10,7 +10,7 @@ using LedStatus = NucSoftwareStudioService.LedControl.Models.LedStatus;
 
 namespace NucSoftwareStudioService.LedControl.Services
 {
-    [ServiceBehaviorAttribute(InstanceContextMode = InstanceContextMode.Single)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public partial class EneService : IEneServiceContract
     {
         #region Public Methods
@@ -60,17 +60,17 @@ namespace NucSoftwareStudioService.LedControl.Services
                 {
                     foreach (var pattern in patterns.LedPatternList)
                     {
-                        var temp = new LedPattern();
-                        temp.Channel = pattern.Channel;
-                        temp.MaxBrightness = pattern.MaxBrightness;
-                        temp.PatternIndex = pattern.PatternIndex;
-                        temp.RainBow = pattern.RainBow;
-                        temp.Speed = pattern.Speed;
+                        var ledPattern = new LedPattern();
+                        ledPattern.Channel = pattern.Channel;
+                        ledPattern.MaxBrightness = pattern.MaxBrightness;
+                        ledPattern.PatternIndex = pattern.PatternIndex;
+                        ledPattern.RainBow = pattern.RainBow;
+                        ledPattern.Speed = pattern.Speed;
                         // Copies the palette into an array so the contract type does not share the
                         // library's list.
-                        temp.Palette = pattern.Palette.ToArray();
+                        ledPattern.Palette = pattern.Palette.ToArray();
 
-                        results.LedPatternList.Add(temp);
+                        results.LedPatternList.Add(ledPattern);
                     }
                 }
                 return results;
@@ -109,24 +109,24 @@ namespace NucSoftwareStudioService.LedControl.Services
             {
                 EneWrapper.Connect();
             }
-            var ledPatten = new List<SerialDeviceAccessLibrary.LedPattern>();
+            var serialLedPatterns = new List<SerialDeviceAccessLibrary.LedPattern>();
 
             foreach (var pattern in patternList)
             {
-                var temp = new SerialDeviceAccessLibrary.LedPattern();
-                temp.Channel = pattern.Channel;
-                temp.MaxBrightness = pattern.MaxBrightness;
-                temp.PatternIndex = pattern.PatternIndex;
-                temp.RainBow = pattern.RainBow;
-                temp.Speed = pattern.Speed;
+                var serialLedPattern = new SerialDeviceAccessLibrary.LedPattern();
+                serialLedPattern.Channel = pattern.Channel;
+                serialLedPattern.MaxBrightness = pattern.MaxBrightness;
+                serialLedPattern.PatternIndex = pattern.PatternIndex;
+                serialLedPattern.RainBow = pattern.RainBow;
+                serialLedPattern.Speed = pattern.Speed;
                 // A null palette from a client becomes an empty list, since the library expects a
                 // non-null list.
-                temp.Palette = pattern.Palette == null ? new List<byte>() : pattern.Palette.ToList();
+                serialLedPattern.Palette = pattern.Palette == null ? new List<byte>() : pattern.Palette.ToList();
 
-                ledPatten.Add(temp);
+                serialLedPatterns.Add(serialLedPattern);
             }
 
-            SerialDeviceAccess.SetLEDPattern(ledPatten);
+            SerialDeviceAccess.SetLEDPattern(serialLedPatterns);
         }
 
         #endregion Public Methods

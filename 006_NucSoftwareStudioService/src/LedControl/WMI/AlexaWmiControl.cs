@@ -5,7 +5,7 @@ namespace NucSoftwareStudioService.LedControl.WMI
 {
     public static class AlexaWmiControl
     {
-        private static readonly byte[] OFF_PARAMETERS = new byte[] { 0x01, AlexaConstants.BLANK, 5, 100, 3, 0, 0, 0 };
+        private static readonly byte[] OFF_PARAMETERS = new byte[] { WmiWrapper.ALEXA_LED_CONTROL_FUNCTION, AlexaConstants.BLANK, AlexaConstants.DEFAULT_SPEED, AlexaConstants.DEFAULT_BRIGHTNESS, AlexaConstants.DEFAULT_DIRECTION, 0, 0, 0 };
         private static string _alexaLedControlMethod = string.Empty;
 
         public static void SetAlexaLightBarState(byte State, byte Speed, byte Brightness, byte Direction)
