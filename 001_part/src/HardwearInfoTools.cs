@@ -122,7 +122,7 @@ public class HardwearInfoTools : MonoBehaviour
                         CPU_USED_P.text = (computer.Hardware[i].Sensors[j].Value == null ? 0 : (int)computer.Hardware[i].Sensors[j].Value.Value) + "%";
                         // Load is a percentage, and fillAmount takes 0 to 1, so 37.5% gives a fill
                         // of 0.375.
-                        CPU_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : (float)computer.Hardware[i].Sensors[j].Value.Value / 100;
+                        CPU_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : computer.Hardware[i].Sensors[j].Value.Value / 100;
                     }
                 }
             }
@@ -145,7 +145,7 @@ public class HardwearInfoTools : MonoBehaviour
                     if (computer.Hardware[i].Sensors[j].Name.Equals("GPU Core") && computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
                     {
                         GPU_USED_P.text = (computer.Hardware[i].Sensors[j].Value == null ? 0 : (int)computer.Hardware[i].Sensors[j].Value.Value) + "%";
-                        GPU_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : (float)computer.Hardware[i].Sensors[j].Value.Value / 100;
+                        GPU_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : computer.Hardware[i].Sensors[j].Value.Value / 100;
                     }
                 }
             }
@@ -158,7 +158,7 @@ public class HardwearInfoTools : MonoBehaviour
                     if (computer.Hardware[i].Sensors[j].Name.Equals("Memory") && computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
                     {
                         RAM_USED_P.text = (computer.Hardware[i].Sensors[j].Value == null ? 0 : (int)computer.Hardware[i].Sensors[j].Value.Value) + "%";
-                        RAM_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : (float)computer.Hardware[i].Sensors[j].Value.Value / 100;
+                        RAM_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : computer.Hardware[i].Sensors[j].Value.Value / 100;
                     }
 
                     if (computer.Hardware[i].Sensors[j].Name.Equals("Used Memory") && computer.Hardware[i].Sensors[j].SensorType == SensorType.Data)
@@ -170,7 +170,7 @@ public class HardwearInfoTools : MonoBehaviour
                         else
                         {
                             // Shown with two decimals, so 7.456 becomes "7.46 G".
-                            RAM_USED.text = ((float)computer.Hardware[i].Sensors[j].Value.Value).ToString("F2") + " G";
+                            RAM_USED.text = computer.Hardware[i].Sensors[j].Value.Value.ToString("F2") + " G";
                         }
                     }
                     if (computer.Hardware[i].Sensors[j].Name.Equals("Available Memory") && computer.Hardware[i].Sensors[j].SensorType == SensorType.Data)
@@ -181,7 +181,7 @@ public class HardwearInfoTools : MonoBehaviour
                         }
                         else
                         {
-                            RAM_AVA.text = ((float)computer.Hardware[i].Sensors[j].Value.Value).ToString("F2") + " G";
+                            RAM_AVA.text = computer.Hardware[i].Sensors[j].Value.Value.ToString("F2") + " G";
                         }
                     }
                 }
@@ -202,7 +202,7 @@ public class HardwearInfoTools : MonoBehaviour
                     if (computer.Hardware[i].Sensors[j].Name.Equals("Used Space") && computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
                     {
                         HDD_TEMP_P.text = (computer.Hardware[i].Sensors[j].Value == null ? 0 : (int)computer.Hardware[i].Sensors[j].Value.Value) + "%";
-                        HDD_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : (float)computer.Hardware[i].Sensors[j].Value.Value / 100;
+                        HDD_SILDER.fillAmount = computer.Hardware[i].Sensors[j].Value == null ? 0 : computer.Hardware[i].Sensors[j].Value.Value / 100;
                     }
                 }  
             }

@@ -61,15 +61,15 @@ namespace PerformanceTuningLibrary
 			{
 				if (PD.Name.Equals("Data"))
 				{
-					foreach (PropertyData byteArray in ((ManagementBaseObject)PD.Value).Properties)
+					foreach (PropertyData bytesProperty in ((ManagementBaseObject)PD.Value).Properties)
 					{
-						if (byteArray.Name.Equals("Bytes"))
+						if (bytesProperty.Name.Equals("Bytes"))
 						{
 							// A Bytes value of any other type, or null, which makes GetType throw,
 							// does not yield data.
-							if (byteArray.Value.GetType() == typeof(byte[]))
+							if (bytesProperty.Value.GetType() == typeof(byte[]))
 							{
-								return (byte[])byteArray.Value;
+								return (byte[])bytesProperty.Value;
 							}
 							return new byte[0];
 						}
