@@ -26,7 +26,7 @@ namespace SystemMonitorLibrary.Hardware.GPU
 
         #endregion
 
-        #region KVariables
+        #region Variables
         #region Previous Value
 
         /// <summary>
