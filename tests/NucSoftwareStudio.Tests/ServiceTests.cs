@@ -137,10 +137,13 @@ namespace NucSoftwareStudio.Tests
             string[] before = Directory.GetFiles(_service.EventLogFolder, "*.log", SearchOption.AllDirectories);
             _service.Restart();
 
-            string log = string.Join("\n", Directory.GetFiles(_service.EventLogFolder, "*.log", SearchOption.AllDirectories).Except(before).Select(File.ReadAllText));
-            Assert.Contains("Starting NSS Service", log);
-            Assert.Contains("Stopping NSS Service", log);
-            Assert.DoesNotContain("EntryType: 1", log.Split('\n'));
+            var entries = Directory.GetFiles(_service.EventLogFolder, "*.log", SearchOption.AllDirectories).Except(before)
+                .OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f))).Select(File.ReadAllText).ToList();
+            Assert.Contains(entries, e => e.Contains("Stopping NSS Service"));
+            int started = entries.FindIndex(e => e.Contains("Starting NSS Service"));
+            Assert.True(started >= 0);
+            // Mono aborts a monitor read still running as the old process exits; the new start logs no error.
+            Assert.DoesNotContain(entries.Skip(started), e => e.Split('\n').Contains("EntryType: 1"));
         }
 
         [Fact]
